@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class ForceGravity : MonoBehaviour {
+
+    Rigidbody gravity;
+	// Use this for initialization
+	void Start () {
+        gravity = GetComponent<Rigidbody>();
+        // A negative threshold keeps the body from ever sleeping.
+        gravity.sleepThreshold = -1;
+
+    }
+	
+	// Update is called once per frame
+	void Update () {
+        gravity.AddForce(Vector3.down * .01f);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty component with no fields or behaviour.
+/// </summary>
+public class VideoPlay : MonoBehaviour {
+}
