@@ -269,7 +269,8 @@ public class PlayerController : MonoBehaviour {
         }
 
         //move to it and check on next frame
-        else if (Vector3.Distance(transform.position, transform.position + change) < Vector3.Distance(transform.position, new Vector3(moveTarget.x, transform.position.y, moveTarget.z)))
+        // The step's length is compared, not the step: a gap under 1e-5 normalizes to a zero step.
+        else if (Time.deltaTime * PlayerSpeed < Vector3.Distance(transform.position, new Vector3(moveTarget.x, transform.position.y, moveTarget.z)))
         {
             transform.position += change;
             

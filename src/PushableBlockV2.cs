@@ -52,10 +52,10 @@ public class PushableBlockV2 : MonoBehaviour {
             case RayDirection.PosX:
                 if (Physics.Raycast(transform.position, Vector3.right, out Hit, 3, shadowMask)) {
                     Debug.DrawRay(transform.position, Vector3.right, Color.red, 1);
-                    // The formula matches the NegX case. With a radius of 0.5 and a hit 0.3 toward
-                    // +x, newX is x + 0.85.
+                    // Mirrors NegX. With a radius of 0.5 and a hit 0.3 toward +x, x falls by 0.25,
+                    // leaving the edge 0.05 from the surface.
                     if (Hit.point.x - transform.position.x <= RadiusToEdge) {
-                        float newX = transform.position.x + RadiusToEdge + (Hit.point.x - transform.position.x) + .05f;
+                        float newX = transform.position.x - RadiusToEdge + (Hit.point.x - transform.position.x) - .05f;
                         transform.position = new Vector3(newX, transform.position.y, transform.position.z);
                     }
                     pX = Hit;
@@ -77,7 +77,7 @@ public class PushableBlockV2 : MonoBehaviour {
                 if (Physics.Raycast(transform.position, Vector3.up, out Hit, 3, shadowMask)) {
                     Debug.DrawRay(transform.position, Vector3.up, Color.red, 1);
                     if (Hit.point.y - transform.position.y <= RadiusToEdge) {
-                        float newY = transform.position.y + RadiusToEdge + (Hit.point.y - transform.position.y) + .05f;
+                        float newY = transform.position.y - RadiusToEdge + (Hit.point.y - transform.position.y) - .05f;
                         transform.position = new Vector3(transform.position.x, newY, transform.position.z);
                     }
                     pY = Hit;
@@ -97,9 +97,8 @@ public class PushableBlockV2 : MonoBehaviour {
                 if (Physics.Raycast(transform.position, Vector3.forward, out Hit, 3, shadowMask)) {
                     Debug.DrawRay(transform.position, Vector3.forward, Color.red, 1);
                     if (Hit.point.z - transform.position.z <= RadiusToEdge) {
-                        // The radius is subtracted here. With a radius of 0.5 and a hit 0.3 ahead,
-                        // newZ is z - 0.15.
-                        float newZ = transform.position.z - RadiusToEdge + (Hit.point.z - transform.position.z) + .05f;
+                        // Mirrors Negz, as PosX mirrors NegX.
+                        float newZ = transform.position.z - RadiusToEdge + (Hit.point.z - transform.position.z) - .05f;
                         transform.position = new Vector3(transform.position.x, transform.position.y, newZ);
                     }
                     pZ = Hit;

@@ -105,8 +105,8 @@ public class SceneLoader : MonoBehaviour {
 	}
 
     public void levelChange(int world, int level) {
-        // World 2, level 3 gives L_2-3; scene is not reset, so this name loads only when scene is
-        // already -1.
+        // World 2, level 3 gives L_2-3, loaded by name.
+        scene = -1;
         name = "L_" + world + "-" + level;
         loading = true;
         anim.SetTrigger("End");
