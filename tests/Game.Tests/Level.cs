@@ -8,7 +8,12 @@ using Xunit;
 /// <summary>Resets the engine before each test and builds what a level holds, as its scene would.</summary>
 public abstract class LevelTest
 {
-    protected LevelTest() => Engine.Reset();
+    /// <summary>Each test is a new run: the engine is reset, and so is the game's save flag.</summary>
+    protected LevelTest()
+    {
+        Engine.Reset();
+        SaveState.exists = false;
+    }
 
     protected static int Mask(params string[] layers) => LayerMask.GetMask(layers);
 
@@ -43,6 +48,44 @@ public abstract class LevelTest
         astar.AddComponent<Pathfinding>();
         return grid;
     }
+
+    /// <summary>The Player as a level holds it: PlayerController, animator, audio, collider, kinematic body.</summary>
+    protected static PlayerController Player(Vector3 position)
+    {
+        var p = new GameObject("Player") { tag = "Player" };
+        p.transform.position = position;
+        p.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        p.AddComponent<Rigidbody>().isKinematic = true;
+        p.AddComponent<Animator>();
+        p.AddComponent<AudioSource>();
+        var player = p.AddComponent<PlayerController>();
+        player.walkableMask = Mask("Floor");
+        return player;
+    }
+
+    /// <summary>An orthographic main camera looking straight down on the level.</summary>
+    protected static Camera TopCamera()
+    {
+        var go = new GameObject("Main Camera") { tag = "MainCamera" };
+        go.transform.position = new Vector3(5, 10, 5);
+        go.transform.forward = Vector3.down;
+        var camera = go.AddComponent<Camera>();
+        camera.orthographicSize = 6;
+        return camera;
+    }
+
+    /// <summary>The mouse pressed over a world point for that long, then released.</summary>
+    protected static void Press(Vector3 world, float seconds)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        Engine.SetMouse(screen, true);
+        Run(seconds);
+        Engine.SetMouse(screen, false);
+        Engine.Step();
+    }
+
+    /// <summary>Equal within the engine's 1e-5, as Vector3 == is.</summary>
+    protected static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"Expected {expected}, got {actual}");
 
     protected static T Field<T>(object target, string name) =>
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);

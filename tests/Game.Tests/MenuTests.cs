@@ -8,7 +8,7 @@ public class MenuTests : LevelTest
     static void SetField(object target, string name, object value) =>
         target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
-    static GameObject SavedState()
+    internal static GameObject SavedState()
     {
         var saved = new GameObject("SavedState");
         saved.AddComponent<AudioSource>();
@@ -17,7 +17,7 @@ public class MenuTests : LevelTest
     }
 
     /// <summary>The LoadController of a scene: SceneLoader with its animators and loading text.</summary>
-    static SceneLoader LoadController()
+    internal static SceneLoader LoadController()
     {
         var go = new GameObject("LoadController");
         go.AddComponent<Animator>();
@@ -78,5 +78,181 @@ public class MenuTests : LevelTest
         Assert.Contains("End", loader.anim.triggers);
         Run(2.1f);
         Assert.Equal("L_2-3", SceneManager.GetActiveScene().name);
+    }
+
+    static GameObject Panel(string name, bool active)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<Image>();
+        go.SetActive(active);
+        return go;
+    }
+
+    [Fact]
+    public void ThePauseMenuStopsTimeShowsCreditsTogglesMusicAndSoundAndGoesHome()
+    {
+        foreach (string scene in new[] { "Intro", "Title", "Level 1" }) Engine.AddScene(scene);
+        SceneManager.LoadScene("Level 1");
+        PlayerPrefs.SetInt("music", 1);
+        PlayerPrefs.SetInt("sound", 1);
+        AudioSource music = SavedState().GetComponent<AudioSource>();
+        SceneLoader loader = LoadController();
+        var sprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        GameObject button = Panel("MenuButton", true);
+        var menu = button.AddComponent<MenuScript>();
+        menu.spritesMenu = sprites;
+        menu.music2 = Panel("Music", true).AddComponent<Button>();
+        menu.sound2 = Panel("Sound", true).AddComponent<Button>();
+        menu.menu = Panel("Menu", false).GetComponent<Image>();
+        menu.pausePanel = Panel("PausePanel", true);
+        menu.creditsPanel = Panel("Credits", false);
+        Engine.Step();
+        Assert.True(music.isPlaying);
+        Assert.Equal(sprites[2], menu.music2.GetComponent<Image>().sprite);
+
+        menu.ActivatePauseMenu();
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(menu.menu.gameObject.activeSelf);
+        Assert.Equal(sprites[1], button.GetComponent<Image>().sprite);
+        menu.activateCredits();
+        Assert.True(menu.creditsPanel.activeSelf && !menu.pausePanel.activeSelf);
+        menu.ActivatePauseMenu();
+        Assert.True(menu.pausePanel.activeSelf && !menu.creditsPanel.activeSelf && Time.timeScale == 0);
+        menu.ActivatePauseMenu();
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(menu.menu.gameObject.activeSelf);
+        Assert.Equal(sprites[0], button.GetComponent<Image>().sprite);
+
+        menu.ToggleMusic();
+        menu.ToggleSound();
+        Assert.False(music.isPlaying);
+        Assert.Equal(0, loader.boop.volume);
+        Assert.Equal(sprites[3], menu.music2.GetComponent<Image>().sprite);
+        Assert.Equal(sprites[3], menu.sound2.GetComponent<Image>().sprite);
+        Assert.Equal(0, PlayerPrefs.GetInt("music") + PlayerPrefs.GetInt("sound"));
+        menu.ToggleMusic();
+        Assert.True(music.isPlaying);
+        Assert.Equal(1, PlayerPrefs.GetInt("music"));
+
+        menu.ActivatePauseMenu();
+        menu.Home();
+        Run(3.1f);
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void PauseSwapsItsSpriteAndCanvas()
+    {
+        var pause = new GameObject("Pause").AddComponent<Pause>();
+        pause.pause = new Sprite();
+        pause.play = new Sprite();
+        pause.pauseButton = Panel("Button", true).GetComponent<Image>();
+        pause.pauseCanvas = Panel("Canvas", false);
+        Engine.Step();
+        pause.OnClickPause();
+        Assert.Equal(pause.play, pause.pauseButton.sprite);
+        Assert.True(pause.pauseCanvas.activeSelf);
+        pause.OnClickPause();
+        Assert.Equal(pause.pause, pause.pauseButton.sprite);
+        Assert.False(pause.pauseCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void TheTitleShowsTapToStartAfterTwoSecondsPulsesItAndShowsHomeAfterSeven()
+    {
+        foreach (string scene in new[] { "Intro", "Title", "LevelSelect" }) Engine.AddScene(scene);
+        SceneManager.LoadScene("Title");
+        SavedState();
+        LoadController();
+        var title = new GameObject("Title").AddComponent<MainScreenController>();
+        title.tap = new GameObject("Tap").AddComponent<Text>();
+        title.tapToStart = Panel("TapToStart", false).GetComponent<Image>();
+        title.home = Panel("Home", false);
+        title.status = new GameObject("Status").AddComponent<Text>();
+        Run(1.9f);
+        Assert.False(title.tapToStart.gameObject.activeSelf);
+        Run(0.2f);
+        Assert.True(title.tapToStart.gameObject.activeSelf);
+        Assert.Equal("TAP TO START", title.tap.text);
+        float alpha = title.tap.color.a;
+        Run(0.3f);
+        Assert.NotEqual(alpha, title.tap.color.a);
+        Run(5);
+        Assert.True(title.home.activeSelf);
+        Assert.False(title.status.gameObject.activeSelf);
+
+        title.levelSelect(4);
+        Run(3.1f);
+        Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TextVanishSlidesItsSpriteOutHoldsAndSlidesBack()
+    {
+        var sprite = new GameObject("Sprite");
+        sprite.AddComponent<SpriteRenderer>();
+        var vanish = sprite.AddComponent<textVanish>();
+        vanish.finalLocation = new Vector3(0, 5, 0);
+        vanish.speed = 5;
+        vanish.timer = 1;
+        Run(0.7f);
+        Near(Vector3.zero, sprite.transform.position);
+        for (int frame = 0; frame < 60 && Vector3.Distance(sprite.transform.position, vanish.finalLocation) >= 0.5f; frame++)
+            Engine.Step();
+        Engine.Step();
+        Vector3 held = sprite.transform.position;
+        Assert.True(Vector3.Distance(held, vanish.finalLocation) < 0.5f);
+        Run(0.9f);
+        Near(held, sprite.transform.position);
+        Run(1);
+        Near(Vector3.zero, sprite.transform.position);
+    }
+
+    [Fact]
+    public void TheFirstRunUnlocksLevelOneTurnsMusicOnAndTheFirstSavedStateSurvivesLoads()
+    {
+        Engine.AddScene("Title", () => SavedState());
+        SceneManager.LoadScene("Title");
+        Engine.Step();
+        GameObject first = GameObject.Find("SavedState");
+        SaveState save = first.GetComponent<SaveState>();
+        save.levelLoad();
+        Assert.Equal(16, save.lvls.Count);
+        Assert.Equal(new[] { 1, 0 }, save.lvls.GetRange(0, 2));
+        Assert.Equal(1, PlayerPrefs.GetInt("music") * PlayerPrefs.GetInt("sound"));
+        Assert.True(first.GetComponent<AudioSource>().isPlaying);
+
+        SceneManager.LoadScene("Title");
+        Engine.Step();
+        SceneManager.LoadScene("Title");
+        Engine.Step();
+        Assert.True(first);
+        Assert.Equal(first, GameObject.Find("SavedState"));
+        Assert.Equal(2, Object.FindObjectsOfType(typeof(SaveState)).Length);
+        Assert.True(((SaveState)Object.FindObjectsOfType(typeof(SaveState))[1]).GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void TheIntroPlaysOnceMakesTheSavedStateAndLaterSkipsToTheTitle()
+    {
+        var prefab = new GameObject("SavePrefab");
+        prefab.AddComponent<AudioSource>();
+        prefab.AddComponent<SaveState>();
+        Engine.MarkAsset(prefab);
+        Engine.AddScene("Intro", () => LoadController().savePrefab = prefab);
+        Engine.AddScene("Title");
+        SceneManager.LoadScene("Intro");
+        Engine.Step();
+        Assert.Equal(new[] { "Start" }, GameObject.Find("LoadController").GetComponent<Animator>().triggers);
+        Assert.Equal(1, PlayerPrefs.GetInt("Tutorial"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Level 1"));
+        Assert.NotNull(GameObject.Find("SavedState"));
+
+        PlayerPrefs.SetInt("TutorialCompleted", 1);
+        SceneManager.LoadScene("Intro");
+        Run(3.1f);
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Single(Object.FindObjectsOfType(typeof(SaveState)));
     }
 }

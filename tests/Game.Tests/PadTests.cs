@@ -9,14 +9,7 @@ public class PadTests : LevelTest
     void BuildPad()
     {
         BuildLevel();
-        var p = new GameObject("Player") { tag = "Player" };
-        p.transform.position = new Vector3(1.5f, 0.5f, 1.5f);
-        p.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
-        p.AddComponent<Rigidbody>().isKinematic = true;
-        p.AddComponent<Animator>();
-        p.AddComponent<AudioSource>();
-        player = p.AddComponent<PlayerController>();
-        player.walkableMask = Mask("Floor");
+        player = Player(new Vector3(1.5f, 0.5f, 1.5f));
         player.dockingSound = new AudioClip();
 
         xzBox = new GameObject("XZBox");
@@ -80,7 +73,7 @@ public class PadTests : LevelTest
         Animator padAnimator = pad.GetComponent<Animator>();
         player.SetPlayerTargetByVector(new Vector3(1.5f, 0, 6.5f));
         Run(3);
-        Assert.Equal(new Vector3(1.5f, 0.5f, 6.5f), player.transform.position);
+        Near(new Vector3(1.5f, 0.5f, 6.5f), player.transform.position);
         Assert.Contains("lock", padAnimator.triggers);
         Assert.Contains(player.dockingSound, player.GetComponent<AudioSource>().oneShots);
         Assert.True(player.GetComponent<Animator>().GetBool("dock_bool"));
@@ -91,7 +84,7 @@ public class PadTests : LevelTest
         Assert.Contains("unlock", padAnimator.triggers);
         Assert.False(lightPath.activeSelf);
         Run(3);
-        Assert.Equal(new Vector3(1.5f, 0.5f, 1.5f), player.transform.position);
+        Near(new Vector3(1.5f, 0.5f, 1.5f), player.transform.position);
         Assert.False(player.GetComponent<Animator>().GetBool("dock_bool"));
     }
 }

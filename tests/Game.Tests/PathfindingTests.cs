@@ -13,12 +13,12 @@ public class PathfindingTests : LevelTest
         Pathfinding pathfinding = grid.GetComponent<Pathfinding>();
 
         List<Node> path = pathfinding.FindPath(new Vector3(1.5f, 0.25f, 1.5f), new Vector3(7.5f, 0.25f, 1.5f));
-        Assert.Equal(new Vector3(7.5f, 0.5f, 1.5f), path.Last().worldPosition);
+        Near(new Vector3(7.5f, 0.5f, 1.5f), path.Last().worldPosition);
         Assert.DoesNotContain(path, n => n.worldPosition.x == 4.5f && n.worldPosition.z < 7);
         Assert.Contains(path, n => n.worldPosition.x == 4.5f && n.worldPosition.z > 7);
 
         List<Node> again = pathfinding.FindPath(new Vector3(7.5f, 0.25f, 1.5f), new Vector3(1.5f, 0.25f, 0.5f));
-        Assert.Equal(new Vector3(1.5f, 0.5f, 0.5f), again.Last().worldPosition);
+        Near(new Vector3(1.5f, 0.5f, 0.5f), again.Last().worldPosition);
         Assert.Contains(again, n => n.worldPosition.x == 4.5f && n.worldPosition.z > 7);
 
         Block("Pen", new Vector3(6.5f, 1, 2), new Vector3(1, 2, 4));

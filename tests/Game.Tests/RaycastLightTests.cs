@@ -1,0 +1,80 @@
+using UnityEngine;
+using Xunit;
+
+public class RaycastLightTests : LevelTest
+{
+    GameObject lamp, box;
+
+    /// <summary>A light at the origin casting along +z, a ShadowBox 3 ahead and a Wall at z 9.5.</summary>
+    void BuildLamp()
+    {
+        lamp = new GameObject("Lamp");
+        lamp.transform.position = new Vector3(0, 0.5f, 0);
+        lamp.AddComponent<raycastForward>();
+        box = Block("ShadowBox", new Vector3(0, 0.5f, 3), Vector3.one, "ShadowBox");
+        Block("Wall", new Vector3(0, 2, 10), new Vector3(20, 6, 1), "Wall");
+    }
+
+    [Fact]
+    public void ATranslucentShadowBlockStretchesToTheWallFollowsTheBoxAndGoesWithTheLight()
+    {
+        BuildLamp();
+        new GameObject("Switch").AddComponent<LightSwitch>().lightsToControl = new[] { lamp };
+        Engine.Step();
+        GameObject shadow = GameObject.FindGameObjectWithTag("Shadow");
+        Assert.Equal(LayerMask.NameToLayer("Shadow"), shadow.layer);
+        Near(new Vector3(1, 1, 6.5f), shadow.transform.localScale);
+        Near(new Vector3(-3.75f, 0.5f, 3), shadow.transform.position);
+        Material material = shadow.GetComponent<Renderer>().material;
+        Assert.Equal(0.8f, material.color.a);
+        Assert.Equal(3000, material.renderQueue);
+        Assert.True(shadow.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(shadow.GetComponent<UnityEngine.AI.NavMeshObstacle>().carving);
+        Assert.NotNull(shadow.GetComponent<ShadowKey>());
+
+        box.transform.position = new Vector3(0, 0.5f, 5);
+        Engine.Step();
+        Near(new Vector3(-2.75f, 0.5f, 5), shadow.transform.position);
+
+        GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
+        Engine.Step();
+        Assert.False(shadow);
+        Assert.False(lamp.activeSelf);
+        GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
+        Engine.Step();
+        Assert.True(lamp.activeSelf);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Shadow"));
+
+        box.transform.position = new Vector3(5, 0.5f, 5);
+        Engine.Step();
+        Assert.Null(GameObject.FindGameObjectWithTag("Shadow"));
+    }
+
+    [Fact]
+    public void AShadowEnteringAGateLiftsItAndDestroyingTheShadowLowersIt()
+    {
+        BuildLamp();
+        GameObject gate = Block("Gate", new Vector3(-3.75f, 0.5f, 6), new Vector3(1, 1, 1), "Default", "NavGate", true);
+        gate.AddComponent<NavGate>();
+        Run(0.1f);
+        Near(new Vector3(-3.75f, 10.5f, 6), gate.transform.position);
+
+        lamp.GetComponent<raycastForward>().DeactivateLight();
+        Engine.Step();
+        Near(new Vector3(-3.75f, 0.5f, 6), gate.transform.position);
+    }
+
+    [Fact]
+    public void ALightThatStartsOffIsOffUntilSwitchedOn()
+    {
+        BuildLamp();
+        lamp.AddComponent<LightStartCondition>().startOff = true;
+        new GameObject("Switch").AddComponent<LightSwitch>().lightsToControl = new[] { lamp };
+        Engine.Step();
+        Assert.False(lamp.activeSelf);
+        GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
+        Engine.Step();
+        Assert.True(lamp.activeSelf);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Shadow"));
+    }
+}
