@@ -53,6 +53,14 @@ namespace UnityEngine.AI
 
         public void CompleteOffMeshLink() => isOnOffMeshLink = false;
 
+        /// <summary>A copy keeps the settings, not the walk in progress.</summary>
+        internal override Component Copy()
+        {
+            var copy = (NavMeshAgent)base.Copy();
+            copy.moving = copy.isOnOffMeshLink = false;
+            return copy;
+        }
+
         internal override void EnabledChanged()
         {
             if (!enabled) moving = isOnOffMeshLink = false;
@@ -91,7 +99,7 @@ namespace UnityEngine.AI
                 if (go.GetComponent<NavMeshAgent>() is NavMeshAgent agent && agent.enabled && go.activeInHierarchy) agent.Step();
         }
 
-        /// <summary>Walks straight toward the destination; a step of over half a unit, or no ground, is an off-mesh link.</summary>
+        /// <summary>Walks straight toward the destination on the ground; a step of over half a unit, or no ground, is an off-mesh link.</summary>
         void Step()
         {
             if (!moving || isOnOffMeshLink) return;
@@ -107,7 +115,7 @@ namespace UnityEngine.AI
                 currentOffMeshLinkData = new OffMeshLinkData { endPos = target };
                 return;
             }
-            if (here) next.y += groundThere - groundHere;
+            next.y = groundThere;
             transform.position = next;
             if (left <= step) moving = false;
         }
