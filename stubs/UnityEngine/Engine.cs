@@ -299,40 +299,31 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        /// <summary>Copies the object, its children and components; the copy joins the scene.</summary>
+        /// <summary>Copies the object, its children and components, fields as they are; the copy joins the scene.</summary>
         internal static GameObject Copy(GameObject original, Action<Transform> place)
         {
-            var map = new Dictionary<Object, Object>();
-            GameObject root = CopyTree(original, null, map);
+            GameObject root = CopyTree(original, null);
             root.name = original.name + "(Clone)";
             place?.Invoke(root.transform);
-            foreach (Object copy in map.Values)
-                if (copy is MonoBehaviour mb)
-                    for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                        foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                            if (f.GetValue(mb) is Object o && map.TryGetValue(o, out Object inCopy)) f.SetValue(mb, inCopy);
             AwakeIfInFrame(root);
             return root;
         }
 
-        static GameObject CopyTree(GameObject original, Transform parent, Dictionary<Object, Object> map)
+        static GameObject CopyTree(GameObject original, Transform parent)
         {
             var go = new GameObject(original.name) { tag = original.tag, layer = original.layer };
             go.SetActive(original.activeSelf);
             go.transform.CopyPose(original.transform);
             go.transform.Attach(parent);
-            map[original] = go;
-            map[original.transform] = go.transform;
             foreach (Component c in original.components)
             {
                 if (c is Transform) continue;
                 Component copy = c.Copy();
                 copy.go = go;
                 go.components.Add(copy);
-                map[c] = copy;
                 if (copy is MonoBehaviour mb) behaviours.Add(mb);
             }
-            foreach (Transform child in original.transform) CopyTree(child.gameObject, go.transform, map);
+            foreach (Transform child in original.transform) CopyTree(child.gameObject, go.transform);
             return go;
         }
 

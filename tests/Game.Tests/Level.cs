@@ -6,8 +6,11 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Resets the engine before each test and builds what a level holds, as its scene would.</summary>
-public abstract class LevelTest
+public abstract class LevelTest : System.IDisposable
 {
+    /// <summary>No script threw or logged an error.</summary>
+    public void Dispose() => Assert.Empty(Engine.Errors);
+
     /// <summary>Each test is a new run: the engine is reset, and so is the game's save flag.</summary>
     protected LevelTest()
     {

@@ -71,7 +71,6 @@ public class NavMeshTests : LevelTest
         duplicate.lightSpawner2Position = new GameObject("Spawner 2");
         duplicate.lightSpawner2Position.transform.position = new Vector3(6.5f, 0.5f, 8.5f);
         GameObject first = Object.Instantiate(prefab, new Vector3(1.5f, 0.5f, 1.5f), Quaternion.identity);
-        first.GetComponent<DuplicateCharacter>().characterPrefab = prefab;
         Engine.MarkAsset(prefab);
         Engine.Step();
 

@@ -63,7 +63,6 @@ public class PadTests : LevelTest
         Assert.False(lightPath.activeSelf);
         Assert.False(radial.activeSelf);
         Assert.True(directional.activeSelf);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

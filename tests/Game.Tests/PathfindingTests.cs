@@ -14,6 +14,7 @@ public class PathfindingTests : LevelTest
 
         List<Node> path = pathfinding.FindPath(new Vector3(1.5f, 0.25f, 1.5f), new Vector3(7.5f, 0.25f, 1.5f));
         Near(new Vector3(7.5f, 0.5f, 1.5f), path.Last().worldPosition);
+        Assert.Equal(14, path.Count);
         Assert.DoesNotContain(path, n => n.worldPosition.x == 4.5f && n.worldPosition.z < 7);
         Assert.Contains(path, n => n.worldPosition.x == 4.5f && n.worldPosition.z > 7);
 

@@ -15,6 +15,7 @@ public class PushTests : LevelTest
         block.shadowMask = Mask("Shadow");
         block.RadiusToEdge = 0.5f;
         block.rayDirection = direction;
+        Run(1.1f);
         Block("Shadow", new Vector3(2 + side * 0.8f, 0.5f, 8.5f), Vector3.one, "Shadow");
         Run(0.1f);
         float surface = 2 + side * 0.3f;

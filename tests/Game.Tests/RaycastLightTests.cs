@@ -28,6 +28,8 @@ public class RaycastLightTests : LevelTest
         Material material = shadow.GetComponent<Renderer>().material;
         Assert.Equal(0.8f, material.color.a);
         Assert.Equal(3000, material.renderQueue);
+        Assert.Equal(3, material.GetFloat("_Mode"));
+        Assert.True(material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON") && !material.IsKeywordEnabled("_ALPHABLEND_ON"));
         Assert.True(shadow.GetComponent<Rigidbody>().isKinematic);
         Assert.True(shadow.GetComponent<UnityEngine.AI.NavMeshObstacle>().carving);
         Assert.NotNull(shadow.GetComponent<ShadowKey>());

@@ -37,6 +37,9 @@ public class ShadowTests : LevelTest
         Assert.Equal(4, vertices.Count(v => v.z == 3.5f));
         Assert.True(shadow.GetComponent<MeshCollider>().enabled);
         Assert.Equal(shadow.GetComponent<MeshFilter>().mesh, shadow.GetComponent<MeshCollider>().sharedMesh);
+        LineRenderer outline = caster.GetComponent<LineRenderer>();
+        Assert.Equal(6, outline.numPositions);
+        Assert.Equal(7.5f, outline.GetPosition(1).z);
 
         source.DeactivateLight();
         Assert.Empty(ShadowMesh("Caster_Shadow").vertices);

@@ -74,7 +74,6 @@ public class TutorialTests : LevelTest
         Run(7);
         Assert.Equal("Move to the door", tutorial.status.text);
         Assert.InRange(mover.MotionObjects.transform.position.y, 2, 2.05f);
-        Assert.Empty(Engine.Errors);
 
         var power = new GameObject("Power").AddComponent<GlowEffectPowerSwitch>();
         GameObject bulb = new GameObject("Bulb");

@@ -48,7 +48,6 @@ public class WalkTests : LevelTest
         Near(new Vector3(8.5f, 1.5f, 8.5f), player.transform.position);
         Assert.False(animator.GetBool("move_bool") || animator.GetBool("jump_bool"));
         Assert.Contains("interrupt trigger", animator.triggers);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
