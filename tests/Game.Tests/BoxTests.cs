@@ -16,6 +16,19 @@ public class BoxTests : LevelTest
         return box;
     }
 
+    /// <summary>A box that slides along x within 0.5..3.5, and along z within 5.5..9.5 once it turns at its pivot.</summary>
+    static MoveBoxXAndZV2 SlidingBox(Vector3 position, Vector3 pivot)
+    {
+        var move = DragBox("XZBox", position).AddComponent<MoveBoxXAndZV2>();
+        move.moveAlongX = true;
+        move.minXPosition = 0.5f;
+        move.maxXPosition = 3.5f;
+        move.minZPosition = 5.5f;
+        move.maxZPosition = 9.5f;
+        move.pivotPoint = pivot;
+        return move;
+    }
+
     void BuildDragLevel()
     {
         grid = BuildLevel();
@@ -32,12 +45,8 @@ public class BoxTests : LevelTest
     public void AnUnlockedBoxFollowsTheDragAlongItsAxisAndSnapsToTheHalfGrid()
     {
         BuildDragLevel();
-        GameObject box = DragBox("XZBox", new Vector3(1.5f, 0.5f, 8.5f));
-        var move = box.AddComponent<MoveBoxXAndZV2>();
-        move.moveAlongX = true;
-        move.minXPosition = 0.5f;
-        move.maxXPosition = 3.5f;
-        move.pivotPoint = new Vector3(-10, 0, -10);
+        MoveBoxXAndZV2 move = SlidingBox(new Vector3(1.5f, 0.5f, 8.5f), new Vector3(-10, 0, -10));
+        GameObject box = move.gameObject;
         Run(1.1f);
         move.activateMovement = true;
         Assert.False(grid.NodeFromWorldPoint(new Vector3(1.5f, 0.5f, 8.5f)).walkable);
@@ -76,14 +85,8 @@ public class BoxTests : LevelTest
     public void ALockedBoxStaysAndAtItsPivotABoxTurnsToTheAxisOfTheDrag()
     {
         BuildDragLevel();
-        GameObject box = DragBox("XZBox", new Vector3(2.5f, 0.5f, 8.5f));
-        var move = box.AddComponent<MoveBoxXAndZV2>();
-        move.moveAlongX = true;
-        move.minXPosition = 0.5f;
-        move.maxXPosition = 3.5f;
-        move.minZPosition = 5.5f;
-        move.maxZPosition = 9.5f;
-        move.pivotPoint = new Vector3(2.5f, 0.5f, 8.5f);
+        MoveBoxXAndZV2 move = SlidingBox(new Vector3(2.5f, 0.5f, 8.5f), new Vector3(2.5f, 0.5f, 8.5f));
+        GameObject box = move.gameObject;
         Run(1.1f);
         Drag(0.5f, box.transform.position, new Vector3(3.3f, 0, 8.5f));
         Run(1);

@@ -88,6 +88,19 @@ public class MenuTests : LevelTest
         return go;
     }
 
+    /// <summary>The pause menu's button, with its music and sound buttons, menu, pause and credits panels.</summary>
+    static MenuScript Menu()
+    {
+        var menu = Panel("MenuButton", true).AddComponent<MenuScript>();
+        menu.spritesMenu = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        menu.music2 = Panel("Music", true).AddComponent<Button>();
+        menu.sound2 = Panel("Sound", true).AddComponent<Button>();
+        menu.menu = Panel("Menu", false).GetComponent<Image>();
+        menu.pausePanel = Panel("PausePanel", true);
+        menu.creditsPanel = Panel("Credits", false);
+        return menu;
+    }
+
     [Fact]
     public void ThePauseMenuStopsTimeShowsCreditsTogglesMusicAndSoundAndGoesHome()
     {
@@ -97,15 +110,9 @@ public class MenuTests : LevelTest
         PlayerPrefs.SetInt("sound", 1);
         AudioSource music = SavedState().GetComponent<AudioSource>();
         SceneLoader loader = LoadController();
-        var sprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-        GameObject button = Panel("MenuButton", true);
-        var menu = button.AddComponent<MenuScript>();
-        menu.spritesMenu = sprites;
-        menu.music2 = Panel("Music", true).AddComponent<Button>();
-        menu.sound2 = Panel("Sound", true).AddComponent<Button>();
-        menu.menu = Panel("Menu", false).GetComponent<Image>();
-        menu.pausePanel = Panel("PausePanel", true);
-        menu.creditsPanel = Panel("Credits", false);
+        MenuScript menu = Menu();
+        Sprite[] sprites = menu.spritesMenu;
+        GameObject button = menu.gameObject;
         Engine.Step();
         Assert.True(music.isPlaying);
         Assert.Equal(sprites[2], menu.music2.GetComponent<Image>().sprite);
@@ -254,5 +261,32 @@ public class MenuTests : LevelTest
         Run(3.1f);
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
         Assert.Single(Object.FindObjectsOfType(typeof(SaveState)));
+    }
+
+    [Fact]
+    public void ReplayReloadsTheSceneWithTimeRunningAndChooseLevelLoadsItsIndex()
+    {
+        foreach (string scene in new[] { "Intro", "Title", "LevelSelect", "Level 1" }) Engine.AddScene(scene);
+        SceneManager.LoadScene("Intro");
+        PlayerPrefs.SetInt("Tutorial", 1);
+        SavedState();
+        LoadController();
+        MenuScript menu = Menu();
+        Engine.Step();
+        Time.timeScale = 0;
+        menu.replayLevel();
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal(0, PlayerPrefs.GetInt("Tutorial"));
+        Assert.False(menu);
+
+        LoadController();
+        var select = new GameObject("Select").AddComponent<LevelSelect>();
+        select.Image = new GameObject("Image");
+        Animator fade = select.Image.AddComponent<Animator>();
+        Engine.Step();
+        select.ChooseLevel(3);
+        Assert.Contains("Deactivate", fade.triggers);
+        Run(3.1f);
+        Assert.Equal("Level 1", SceneManager.GetActiveScene().name);
     }
 }
