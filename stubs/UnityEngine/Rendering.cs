@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3[] normals { get => (Vector3[])pointNormals.Clone(); set => pointNormals = (Vector3[])value.Clone(); }
         public int[] triangles { get => subMeshes.SelectMany(t => t).ToArray(); set => subMeshes = new List<int[]> { (int[])value.Clone() }; }
         public int subMeshCount => subMeshes.Count;
-        public Bounds bounds => Bounds.FromPoints(points, Vector3.zero);
 
         public int[] GetTriangles(int submesh) => (int[])subMeshes[submesh].Clone();
         public void SetTriangles(int[] triangles, int submesh) => subMeshes[submesh] = (int[])triangles.Clone();
