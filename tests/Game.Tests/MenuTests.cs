@@ -289,4 +289,25 @@ public class MenuTests : LevelTest
         Run(3.1f);
         Assert.Equal("Level 1", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void ALevelButtonLoadsThatLevelAfterLevelSelectAndANameThatIsNoNumberRestartsTheTutorial()
+    {
+        foreach (string scene in new[] { "Intro", "Title", "LevelSelect", "Level 1", "Level 2" }) Engine.AddScene(scene);
+        SceneManager.LoadScene("LevelSelect");
+        SavedState();
+        SceneLoader loader = LoadController();
+        Engine.Step();
+        loader.levelChange(new GameObject("2"));
+        Run(3.1f);
+        Assert.Equal("Level 2", SceneManager.GetActiveScene().name);
+
+        PlayerPrefs.SetInt("Tutorial", 1);
+        loader = LoadController();
+        Engine.Step();
+        loader.levelChange(new GameObject("Tutorial"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Tutorial"));
+        Run(3.1f);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+    }
 }

@@ -77,4 +77,20 @@ public class WalkTests : LevelTest
         Assert.Null(GameObject.Find("Cursor(Clone)"));
         Assert.Empty(player.GetComponent<AudioSource>().oneShots);
     }
+
+    [Fact]
+    public void WalkingOffTheStepFallsToTheFloor()
+    {
+        BuildTapLevel();
+        player.transform.position = new Vector3(8.5f, 1.5f, 8.5f);
+        player.SetPlayerTargetByVector(new Vector3(6.5f, 0, 8.5f));
+        bool fell = false;
+        for (int frame = 0; frame < 120; frame++)
+        {
+            Engine.Step();
+            fell |= player.GetComponent<Animator>().GetBool("fall_bool");
+        }
+        Assert.True(fell);
+        Near(new Vector3(6.5f, 0.5f, 8.5f), player.transform.position);
+    }
 }
