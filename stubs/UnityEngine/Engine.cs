@@ -158,7 +158,7 @@ namespace UnityEngine
                     Awaken(mb);
         }
 
-        static bool IsUnder(Transform t, Transform root) => t == root || (t.parent != null && IsUnder(t.parent, root));
+        internal static bool IsUnder(Transform t, Transform root) => t == root || (t.parent != null && IsUnder(t.parent, root));
 
         static void Message(MonoBehaviour mb, string name)
         {

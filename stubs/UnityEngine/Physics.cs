@@ -307,20 +307,13 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        static bool Under(Collider c, GameObject root)
-        {
-            for (Transform t = c.transform; t != null; t = t.parent)
-                if (t.gameObject == root) return true;
-            return false;
-        }
-
         /// <summary>The highest top, at or below the bottom of the given bounds, of a solid collider beneath them.</summary>
         internal static float SupportBelow(GameObject self, Bounds b)
         {
             float best = float.NegativeInfinity;
             foreach (Collider c in Colliders())
             {
-                if (c.isTrigger || Under(c, self)) continue;
+                if (c.isTrigger || Engine.IsUnder(c.transform, self.transform)) continue;
                 Bounds o = c.bounds;
                 bool beneath = o.min.x < b.max.x && b.min.x < o.max.x && o.min.z < b.max.z && b.min.z < o.max.z;
                 if (beneath && o.max.y <= b.min.y + 1e-3f) best = Math.Max(best, o.max.y);
@@ -337,7 +330,7 @@ namespace UnityEngine
                 if (rb == null || rb.isKinematic || !go.activeInHierarchy) continue;
                 if (rb.useGravity) rb.velocity += new Vector3(0, -9.81f, 0) * dt;
                 Vector3 move = rb.velocity * dt;
-                var solids = Colliders().Where(c => !c.isTrigger && Under(c, go)).Select(c => c.bounds).ToList();
+                var solids = Colliders().Where(c => !c.isTrigger && Engine.IsUnder(c.transform, go.transform)).Select(c => c.bounds).ToList();
                 if (move.y < 0 && solids.Count > 0)
                 {
                     var b = Bounds.FromPoints(solids.SelectMany(s => new[] { s.min, s.max }), go.transform.position);
