@@ -301,24 +301,24 @@ public class BasicNavigationController : MonoBehaviour
 
         float deltaX = 0;
         float deltaZ = 0;
-        if (Physics.Raycast(right, out hitInfo2, 0.6f, floorMask.value))
+        if (Physics.Raycast(right, out hitInfo2, 0.5f, floorMask.value))
         {
             // Each side hit pushes the player out until it is 0.5 from the wall; e.g. a wall 0.3
             // to the right gives deltaX -0.2.
             deltaX += -(0.5f - Mathf.Abs(hitInfo2.point.x - transform.position.x));
             Debug.Log(deltaX);
         }
-        if (Physics.Raycast(left, out hitInfo2, 0.6f, floorMask.value))
+        if (Physics.Raycast(left, out hitInfo2, 0.5f, floorMask.value))
         {
             deltaX += 0.5f - Mathf.Abs(hitInfo2.point.x - transform.position.x);
             Debug.Log(deltaX);
         }
-        if (Physics.Raycast(forward, out hitInfo2, 0.6f, floorMask.value))
+        if (Physics.Raycast(forward, out hitInfo2, 0.5f, floorMask.value))
         {
             deltaZ += -(0.5f - Mathf.Abs(hitInfo2.point.z - transform.position.z));
             Debug.Log(deltaZ);
         }
-        if (Physics.Raycast(back, out hitInfo2, 0.6f, floorMask.value))
+        if (Physics.Raycast(back, out hitInfo2, 0.5f, floorMask.value))
         {
 
             deltaZ += 0.5f - Mathf.Abs(hitInfo2.point.z - transform.position.z);

@@ -63,6 +63,11 @@ public class ClickToMove : MonoBehaviour {
             // Scaled by 100 so the 1f thresholds below mean 0.01 world units, e.g. a 0.5 drop
             // gives toTarget.y = -50.
             Vector3 toTarget = agent.currentOffMeshLinkData.endPos * 100f - transform.position * 100f;
+            // Within one step of the end the agent lands on it, and the link completes below.
+            if (toTarget.magnitude <= 100f * Time.deltaTime * agent.speed * 3f) {
+                transform.position = agent.currentOffMeshLinkData.endPos;
+                toTarget = Vector3.zero;
+            }
             // Going down moves horizontally first, then vertically; going up does the reverse, so
             // the character never passes through the ledge.
             if (toTarget.y <= 0) {

@@ -105,8 +105,6 @@ public class DirectionalSource : MonoBehaviour
                     if (lightActivated || lastPosition != transform.position || lc.LastPosition != lc.transform.position || mirrorMoved)
                     {
                         GetMeshFromLightCollider(lc);
-                        lastPosition = transform.position;
-                        lightActivated = false;
                     }
                 }
 
@@ -116,6 +114,9 @@ public class DirectionalSource : MonoBehaviour
 
 
         }
+        // Reset after every collider in the cast has seen the move or the switch-on.
+        lastPosition = transform.position;
+        lightActivated = false;
 
         //for light colliders of which no sources hit it (clear shadow)
         foreach (LightCollider lc in lc_keys)

@@ -80,6 +80,7 @@ public class Grid : MonoBehaviour {
                     bool walk = false;
                     if (Physics.Raycast(worldPoint, Vector3.down, out hit, 1, (int)walkableMask)
                         && Physics.Raycast(worldPoint + Vector3.up, Vector3.down, out hit2, 2, (int)walkableMask)
+                        && !Physics.Raycast(worldPoint + Vector3.forward, Vector3.back, 1, (int)walkableMask)
                         && !Physics.Raycast(worldPoint + Vector3.right, Vector3.left, 1, (int)walkableMask)) {
                         // The longer ray from above stops early on anything occupying the cell, so
                         // matching hit points mean the cell is empty above the floor.

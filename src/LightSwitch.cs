@@ -48,6 +48,10 @@ public class LightSwitch : MonoBehaviour
                 {
                     lightObject.GetComponent<raycastRight>().DeactivateLight();
                 }
+                if (lightObject.GetComponent("raycastUp") as raycastUp != null)
+                {
+                    lightObject.GetComponent<raycastUp>().DeactivateLight();
+                }
             }
             else
             {
@@ -66,6 +70,10 @@ public class LightSwitch : MonoBehaviour
                 if (lightObject.GetComponent("raycastRight") as raycastRight != null)
                 {
                     lightObject.GetComponent<raycastRight>().ActivateLight();
+                }
+                if (lightObject.GetComponent("raycastUp") as raycastUp != null)
+                {
+                    lightObject.GetComponent<raycastUp>().ActivateLight();
                 }
             }
         }

@@ -150,7 +150,7 @@ public class MoveBoxXAndZ : MonoBehaviour
                 {
                     if (blah < 0.5f)
                     {
-                        transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Round(curPosition.z) - 0.5f);
+                        transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Ceil(curPosition.z) - 0.5f);
                     }
                     else if (blah >= 0.5f)
                     {
@@ -159,15 +159,14 @@ public class MoveBoxXAndZ : MonoBehaviour
                 }
                 else if (curPosition.z <= 0 && curPosition.z > minZPosition)
                 {
-                    // The formula below would turn -0.3 into 0.5, so this range is pinned to -0.5.
-                    // Z 0 also lands on -0.5.
+                    // This range is pinned to -0.5. Z 0 also lands on -0.5.
                     if (curPosition.z < 0 && curPosition.z > -0.5f)
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, -0.5f);
                     }
                     else if (blah < 0.5f)
                     {
-                        transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Round(curPosition.z) + 0.5f);
+                        transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Floor(curPosition.z) + 0.5f);
                     }
                     else if (blah >= 0.5f)
                     {

@@ -226,7 +226,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                     // 1.5.
                     if (blah < 0.5f)
                     {
-                        snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Round(transform.position.z) - 0.5f);
+                        snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Ceil(transform.position.z) - 0.5f);
                     }
                     else if (blah >= 0.5f)
                     {
@@ -235,15 +235,14 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                 }
                 else if (transform.position.z <= 0 && transform.position.z > minZPosition)
                 {
-                    // The formula would turn -0.3 into 0.5, so this range is pinned to -0.5. 0
-                    // itself gives -0.5.
+                    // This range is pinned to -0.5. 0 itself gives -0.5.
                     if (transform.position.z < 0 && transform.position.z > -0.5f)
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, -0.5f);
                     }
                     else if (blah < 0.5f)
                     {
-                        snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Round(transform.position.z) + 0.5f);
+                        snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Floor(transform.position.z) + 0.5f);
                     }
                     else if (blah >= 0.5f)
                     {
@@ -263,7 +262,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                 {
                     if (blah < 0.5f)
                     {
-                        snapPosition = new Vector3(Mathf.Round(transform.position.x) - 0.5f, transform.position.y, transform.position.z);
+                        snapPosition = new Vector3(Mathf.Ceil(transform.position.x) - 0.5f, transform.position.y, transform.position.z);
                     }
                     else if (blah >= 0.5f)
                     {
@@ -278,7 +277,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                     }
                     else if (blah < 0.5f)
                     {
-                        snapPosition = new Vector3(Mathf.Round(transform.position.x) + 0.5f, transform.position.y, transform.position.z);
+                        snapPosition = new Vector3(Mathf.Floor(transform.position.x) + 0.5f, transform.position.y, transform.position.z);
                     }
                     else if (blah >= 0.5f)
                     {

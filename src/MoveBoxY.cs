@@ -115,7 +115,7 @@ public class MoveBoxY : MonoBehaviour
             {
                 if (blah < 0.5f)
                 {
-                    snapPosition = new Vector3(transform.position.x, Mathf.Round(transform.position.y) - 0.5f, transform.position.z);
+                    snapPosition = new Vector3(transform.position.x, Mathf.Ceil(transform.position.y) - 0.5f, transform.position.z);
                 }
                 else if (blah >= 0.5f)
                 {
@@ -124,14 +124,14 @@ public class MoveBoxY : MonoBehaviour
             }
             else if (transform.position.y <= 0 && transform.position.y > minYPosition)
             {
-                // Pinned, because -0.3 would otherwise turn into 0.5.
+                // This range is pinned to -0.5.
                 if (transform.position.y < 0 && transform.position.y > -0.5f)
                 {
                     snapPosition = new Vector3(transform.position.x, -0.5f, transform.position.z);
                 }
                 else if (blah < 0.5f)
                 {
-                    snapPosition = new Vector3(transform.position.x, Mathf.Round(transform.position.y) + 0.5f, transform.position.z);
+                    snapPosition = new Vector3(transform.position.x, Mathf.Floor(transform.position.y) + 0.5f, transform.position.z);
                 }
                 else if (blah >= 0.5f)
                 {

@@ -86,7 +86,8 @@ namespace UnityEngine
                 if (Math.Min(t1, t2) > enter) { enter = Math.Min(t1, t2); axis = i; }
                 exit = Math.Min(exit, Math.Max(t1, t2));
             }
-            if (axis < 0 || enter < 0 || enter > exit) return false;
+            // A ray that starts in the box, or on its surface leaving it, does not hit it.
+            if (axis < 0 || enter < 0 || enter > exit || exit <= 1e-5f) return false;
             distance = enter;
             float[] n = new float[3];
             n[axis] = ds[axis] > 0 ? -1 : 1;

@@ -99,18 +99,43 @@ public class BoxTests : LevelTest
         Assert.True(move.moveAlongZ && !move.moveAlongX);
     }
 
+    /// <summary>Turns the camera to look along +z at a Wall backdrop and adds a Y box there that moves within 0.5..2.5.</summary>
+    static MoveBoxY SideYBox()
+    {
+        Camera.main.transform.position = new Vector3(5, 1, -10);
+        Camera.main.transform.forward = Vector3.forward;
+        Block("Backdrop", new Vector3(5, 2, 10.5f), new Vector3(20, 10, 1), "Wall");
+        var moveY = DragBox("YBox", new Vector3(6.5f, 0.5f, 5.5f)).AddComponent<MoveBoxY>();
+        moveY.minYPosition = 0.5f;
+        moveY.maxYPosition = 2.5f;
+        return moveY;
+    }
+
+    [Fact]
+    public void BoxesReleasedAgainstTheirLowerLimitOnAnEvenHalfUnitStayThere()
+    {
+        BuildDragLevel();
+        MoveBoxXAndZV2 move = SlidingBox(new Vector3(0.5f, 0.5f, 8.5f), new Vector3(-10, 0, -10));
+        Run(1.1f);
+        move.activateMovement = true;
+        Drag(0.5f, move.transform.position, new Vector3(0.1f, 0, 8.5f));
+        Run(2);
+        Near(new Vector3(0.5f, 0.5f, 8.5f), move.transform.position);
+
+        MoveBoxY moveY = SideYBox();
+        Engine.Step();
+        moveY.activateMovement = true;
+        Drag(0.5f, moveY.transform.position, new Vector3(6.5f, -0.5f, 5.5f));
+        Run(2);
+        Near(new Vector3(6.5f, 0.5f, 5.5f), moveY.transform.position);
+    }
+
     [Fact]
     public void AYBoxFollowsTheDragUpAndTheFirstXZBoxFollowsInWholeUnitsSnappingZOnRelease()
     {
         BuildDragLevel();
-        GameObject camera = Camera.main.gameObject;
-        camera.transform.position = new Vector3(5, 1, -10);
-        camera.transform.forward = Vector3.forward;
-        Block("Backdrop", new Vector3(5, 2, 10.5f), new Vector3(20, 10, 1), "Wall");
-        GameObject yBox = DragBox("YBox", new Vector3(6.5f, 0.5f, 5.5f));
-        var moveY = yBox.AddComponent<MoveBoxY>();
-        moveY.minYPosition = 0.5f;
-        moveY.maxYPosition = 2.5f;
+        MoveBoxY moveY = SideYBox();
+        GameObject yBox = moveY.gameObject, camera = Camera.main.gameObject;
         Run(1.1f);
         moveY.activateMovement = true;
         Drag(1, yBox.transform.position, new Vector3(6.5f, 2.2f, 5.5f));

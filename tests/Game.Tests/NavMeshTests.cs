@@ -35,22 +35,24 @@ public class NavMeshTests : LevelTest
         Near(new Vector3(6.5f, 0, 1.5f), agent.transform.position);
         Click(new Vector3(9, 0, 9));
         bool linked = false;
-        for (int frame = 0; frame < 300; frame++)
+        for (int frame = 0; frame < 180; frame++)
         {
-            // Frame times vary a little, as on a device: the link is only completed when a step lands
-            // within 0.01 of its end, which a constant step can keep jumping over.
-            Engine.Step(1, frame % 2 == 0 ? 1 / 60f : 1 / 55f);
+            Engine.Step();
             linked |= agent.GetComponent<NavMeshAgent>().isOnOffMeshLink;
         }
         Near(new Vector3(9, 1, 9), agent.transform.position);
         Assert.True(linked);
+        Assert.False(agent.GetComponent<NavMeshAgent>().isOnOffMeshLink);
+        Click(new Vector3(9, 0, 6.5f));
+        Run(2);
+        Near(new Vector3(9, 0, 6.5f), agent.transform.position);
         Assert.False(agent.GetComponent<NavMeshAgent>().isOnOffMeshLink);
 
         Block("Shade", new Vector3(9, 2, 5), new Vector3(2, 4, 1), "Default").AddComponent<NavMeshObstacle>().carving = true;
         Block("Far Box", new Vector3(1.5f, 0.5f, 1.5f), Vector3.one, "Default", "Box");
         Block("Near Box", new Vector3(5.5f, 0.5f, 8.5f), Vector3.one, "Default", "Box");
         Click(new Vector3(9, 0, 1.5f));
-        for (int frame = 0; frame < 240; frame++) Engine.Step(1, frame % 2 == 0 ? 1 / 60f : 1 / 55f);
+        Run(4);
         Assert.Equal(5.5f, agent.transform.position.x, 2);
         Assert.Equal(8.5f, agent.transform.position.z, 2);
     }

@@ -27,4 +27,15 @@ public class PathfindingTests : LevelTest
         grid.RecreateArea();
         Assert.Empty(pathfinding.FindPath(new Vector3(1.5f, 0.25f, 1.5f), new Vector3(7.5f, 0.25f, 1.5f)));
     }
+
+    [Fact]
+    public void TheFirstGridBuildFindsTheInsideOfABlockLyingAlongXUnwalkable()
+    {
+        Grid grid = BuildLevel();
+        Block("Bar", new Vector3(1.5f, 1, 5.5f), new Vector3(3, 2, 1));
+        Run(1.1f);
+        List<Node> path = grid.GetComponent<Pathfinding>().FindPath(new Vector3(1.5f, 0.25f, 4.5f), new Vector3(1.5f, 0.25f, 6.5f));
+        Near(new Vector3(1.5f, 0.5f, 6.5f), path.Last().worldPosition);
+        Assert.Contains(path, n => n.worldPosition.x == 3.5f);
+    }
 }

@@ -19,9 +19,15 @@ public class RaycastLightTests : LevelTest
     public void ATranslucentShadowBlockStretchesToTheWallFollowsTheBoxAndGoesWithTheLight()
     {
         BuildLamp();
-        new GameObject("Switch").AddComponent<LightSwitch>().lightsToControl = new[] { lamp };
+        var upLamp = new GameObject("UpLamp");
+        upLamp.transform.position = new Vector3(8, 0.5f, 3);
+        raycastUp up = upLamp.AddComponent<raycastUp>();
+        Block("UpBox", new Vector3(8, 3, 3), Vector3.one, "ShadowBox");
+        Block("Ceiling", new Vector3(8, 8, 3), new Vector3(4, 1, 4), "Wall");
+        new GameObject("Switch").AddComponent<LightSwitch>().lightsToControl = new[] { lamp, upLamp };
         Engine.Step();
-        GameObject shadow = GameObject.FindGameObjectWithTag("Shadow");
+        GameObject shadow = GameObject.FindGameObjectWithTag("Shadow"), upShadow = Field<GameObject>(up, "shadow");
+        Assert.NotNull(upShadow);
         Assert.Equal(LayerMask.NameToLayer("Shadow"), shadow.layer);
         Near(new Vector3(1, 1, 6.5f), shadow.transform.localScale);
         Near(new Vector3(-3.75f, 0.5f, 3), shadow.transform.position);
@@ -40,16 +46,16 @@ public class RaycastLightTests : LevelTest
 
         GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
         Engine.Step();
-        Assert.False(shadow);
-        Assert.False(lamp.activeSelf);
+        Assert.False(shadow || upShadow);
+        Assert.False(lamp.activeSelf || upLamp.activeSelf);
         GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
         Engine.Step();
-        Assert.True(lamp.activeSelf);
-        Assert.NotNull(GameObject.FindGameObjectWithTag("Shadow"));
+        Assert.True(lamp.activeSelf && upLamp.activeSelf);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Shadow").Length);
 
         box.transform.position = new Vector3(5, 0.5f, 5);
         Engine.Step();
-        Assert.Null(GameObject.FindGameObjectWithTag("Shadow"));
+        Assert.Single(GameObject.FindGameObjectsWithTag("Shadow"));
     }
 
     [Fact]

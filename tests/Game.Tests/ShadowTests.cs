@@ -10,16 +10,28 @@ public class ShadowTests : LevelTest
     /// <summary>A box-cast light at the origin shining along +z onto a cube with a LightCollider.</summary>
     void BuildLight()
     {
+        source = Source(new Vector3(0, 0.5f, 0), Vector3.one);
+        caster = Crate("Caster", new Vector3(0, 0.5f, 3), Vector3.one);
+    }
+
+    /// <summary>A camera above, and a cube light with a DirectionalSource.</summary>
+    static DirectionalSource Source(Vector3 position, Vector3 scale)
+    {
         var camera = new GameObject("Camera") { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 20, 0);
         camera.AddComponent<Camera>();
-        GameObject light = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        light.transform.position = new Vector3(0, 0.5f, 0);
-        source = light.AddComponent<DirectionalSource>();
-        caster = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        caster.name = "Caster";
-        caster.transform.position = new Vector3(0, 0.5f, 3);
-        caster.AddComponent<LightCollider>().castsShadow = true;
+        return Crate("Light", position, scale, false).AddComponent<DirectionalSource>();
+    }
+
+    /// <summary>A cube that casts a shadow when it has a LightCollider.</summary>
+    static GameObject Crate(string name, Vector3 position, Vector3 scale, bool lightCollider = true)
+    {
+        GameObject crate = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        crate.name = name;
+        crate.transform.position = position;
+        crate.transform.localScale = scale;
+        if (lightCollider) crate.AddComponent<LightCollider>().castsShadow = true;
+        return crate;
     }
 
     static Mesh ShadowMesh(string name) => GameObject.Find(name).GetComponent<MeshFilter>().mesh;
@@ -68,5 +80,38 @@ public class ShadowTests : LevelTest
         Assert.Empty(ShadowMesh("Mirror_Shadow").vertices);
         Assert.False(GameObject.Find("Mirror_Shadow").GetComponent<MeshCollider>().enabled);
         Assert.Null(caster.GetComponent<LightCollider>().Mirror);
+    }
+
+    [Fact]
+    public void EveryColliderInTheCastIsRebuiltWhenTheLightMovesOrComesBackOn()
+    {
+        source = Source(new Vector3(2, 1.5f, -1), new Vector3(6, 2, 1));
+        Crate("A", new Vector3(0.5f, 1.5f, 4), Vector3.one);
+        Crate("B", new Vector3(3.5f, 1.5f, 6), new Vector3(1, 1, 2));
+        Block("Wall", new Vector3(2, 1.5f, 10.5f), new Vector3(12, 5, 1), "Default");
+        Engine.Step();
+        source.transform.position += Vector3.up;
+        Engine.Step();
+        Assert.Contains(ShadowMesh("A_Shadow").vertices, v => v.y == 1.5f);
+        Assert.Contains(ShadowMesh("B_Shadow").vertices, v => v.y == 1.5f);
+
+        source.DeactivateLight();
+        source.ActivateLight();
+        Assert.NotEmpty(ShadowMesh("A_Shadow").vertices);
+        Assert.NotEmpty(ShadowMesh("B_Shadow").vertices);
+    }
+
+    [Fact]
+    public void ASweepingLightCastsTheAngledShadowOntoTheWall()
+    {
+        source = Source(Vector3.zero, Vector3.one);
+        source.Sweeping = true;
+        source.lightRadius = 7;
+        Crate("Crate", new Vector3(1, 1, 4), Vector3.one);
+        Block("Wall", new Vector3(0, 1, 9.5f), new Vector3(20, 20, 1), "Default");
+        Engine.Step();
+        Vector3[] vertices = ShadowMesh("Crate_Shadow").vertices;
+        Assert.NotEmpty(vertices);
+        Assert.Equal(vertices.Length / 2, vertices.Count(v => Mathf.Abs(v.z - 9) < 1e-4f));
     }
 }

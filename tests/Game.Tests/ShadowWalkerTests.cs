@@ -80,4 +80,13 @@ public class ShadowWalkerTests : LevelTest
         Run(0.1f);
         Assert.Equal(5.5f, player.transform.position.x, 3);
     }
+
+    [Fact]
+    public void TheWalkerNextToAWallWalksStraightAwayFromIt()
+    {
+        BuildShadowLevel();
+        player.transform.position = new Vector3(5.3f, 0, 3.5f);
+        Go(7.3f, 3.5f, 2);
+        Near(new Vector3(7.3f, 0, 3.5f), player.transform.position);
+    }
 }
