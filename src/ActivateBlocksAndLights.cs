@@ -20,9 +20,9 @@ public class ActivateBlocksAndLights : MonoBehaviour
     private bool turnOn;
     private GameObject pathing;
     /// <summary>
-    /// Static, so all pads share one flag; any pad's enter, exit or Start overwrites it.
+    /// Each pad keeps its own flag; only its own enter, exit and Start change it.
     /// </summary>
-    private static bool isOnPad;
+    private bool isOnPad;
     private PlayerController playerControllerScript;
 
     // Use this for initialization

@@ -49,8 +49,8 @@ public class ActivateObject : MonoBehaviour {
 					if (conePad != null) {
 						conePad.GetComponent<DeactivatePing> ().activated = true;
 					}
-					// The hint appears invokeTimer seconds later; leaving the trigger hides it,
-					// but a pending Invoke can still show it afterwards.
+					// The hint appears invokeTimer seconds later; leaving the trigger first cancels
+					// it.
 					Invoke ("tutorialInvoker", invokeTimer);
 				} else {
 					this.TutorialAnim.SetActive (false);
@@ -78,6 +78,7 @@ public class ActivateObject : MonoBehaviour {
 		if( other.tag == "Player" )
 		{
 			if (this.TutorialAnim != null) {			
+				CancelInvoke ("tutorialInvoker");
 				this.TutorialAnim.SetActive (false);
 			}
 		}

@@ -27,6 +27,7 @@ public class ActivateSlideAnim : MonoBehaviour {
 	{
 		if (other.tag == "Player")
 		{
+			CancelInvoke("InvokeTimer");
 			slideAnim.SetActive(false);
 		}
 

@@ -47,7 +47,7 @@ public class CharacterMovement : MonoBehaviour {
             {
                 //Calculate upwards speed needed to
                 //reach desired maximum height
-                movement.y = Mathf.Sqrt(jumpHeight*-gravity);
+                movement.y = Mathf.Sqrt(2*jumpHeight*-gravity);
             }
         }
 

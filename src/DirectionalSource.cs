@@ -150,7 +150,7 @@ public class DirectionalSource : MonoBehaviour
             {
                 // Sweeping mode repoints castDirection at the collider, so the cast direction
                 // follows the last collider in range.
-                castDirection = lc.transform.position - this.transform.position;
+                castDirection = (lc.transform.position - this.transform.position).normalized;
 
                 //get the flickeringly accurate verts
                 silhouetteVertices = GetSilhouetteVerts(lc);
@@ -193,11 +193,11 @@ public class DirectionalSource : MonoBehaviour
             RaycastHit hit;
 
             /* hit something */
-            if (Physics.Raycast(currentVertex, castDirection, out hit, shadowDistance, 1 << ignoreLayers.value))
+            if (Physics.Raycast(currentVertex, castDirection, out hit, shadowDistance, ~ignoreLayers.value))
             {
                 if (hit.collider.gameObject.tag == "Mirror")
                 {
-                    hit.collider.gameObject.GetComponent<ShadowMirror>().addReflect(hit, hit.point - currentVertex, shadowDistance, 1 << ignoreLayers.value);
+                    hit.collider.gameObject.GetComponent<ShadowMirror>().addReflect(hit, hit.point - currentVertex, shadowDistance, ~ignoreLayers.value);
                     if (firstHit == null)
                     {
                         firstHit = hit.collider.gameObject;

@@ -11,8 +11,8 @@ public class ForceGravity : MonoBehaviour {
 
     }
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step
+	void FixedUpdate () {
         gravity.AddForce(Vector3.down * .01f);
 	}
 }

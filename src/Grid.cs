@@ -71,8 +71,8 @@ public class Grid : MonoBehaviour {
 
     void Create() {
         grid = new Node[gridSizeX, gridSizeY, gridSizeZ];
-        // The 0.5 added on each axis is half a cell only when nodeDiameter is 1.
-        Vector3 bottomLeft = transform.position - Vector3.right * gridWorldSize.x / 2 - Vector3.up * gridWorldSize.y / 2 - Vector3.forward * gridWorldSize.z / 2 + new Vector3(.5f, .5f, .5f);
+        // Half a cell on x and z, and half of the one-unit layer on y.
+        Vector3 bottomLeft = transform.position - Vector3.right * gridWorldSize.x / 2 - Vector3.up * gridWorldSize.y / 2 - Vector3.forward * gridWorldSize.z / 2 + new Vector3(nodeRadius, .5f, nodeRadius);
         for (int x = 0; x < gridSizeX; ++x)
             for (int y = 0; y < gridSizeY; ++y)
                 for (int z = 0; z < gridSizeZ; ++z) {

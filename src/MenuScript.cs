@@ -30,8 +30,9 @@ public class MenuScript : MonoBehaviour {
 		buttons.Add (music2);
 		buttons.Add (sound2);
 
-        musicOn = PlayerPrefs.GetInt("music");
-        soundOn = PlayerPrefs.GetInt("sound");
+        // With nothing saved yet, music and sound read as on, as the first run saves them.
+        musicOn = PlayerPrefs.GetInt("music", 1);
+        soundOn = PlayerPrefs.GetInt("sound", 1);
 
         // Saved values other than 0 or 1 leave the sprite unchanged.
         if (musicOn == 0)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drags a box along X or Z and switches axis at pivotPoint. On mouse release only Z is snapped to
-/// the half-unit grid.
+/// the half-unit grid, when the box moves along Z.
 /// </summary>
 public class MoveBoxXAndZ : MonoBehaviour
 {
@@ -136,7 +136,8 @@ public class MoveBoxXAndZ : MonoBehaviour
         Debug.Log("Z-Position");
         if (Input.GetMouseButtonUp(0))
         {
-            if (dragging) {
+            // A box moving along X alone keeps its lane's Z.
+            if (dragging && moveAlongZ) {
                 // C# % keeps the sign, hence the Abs. Z 1.3 gives 0.8, so 1 + 0.5 = 1.5; Z 1.7
                 // gives 0.2, so 2 - 0.5 = 1.5.
                 float blah = Mathf.Abs((curPosition.z + 0.5f) % 1);

@@ -65,6 +65,7 @@ public class NavMeshController : MonoBehaviour
                         if (Vector3.Distance(transform.position, hitInfo.point) < shadowJumpDistance) // Click close to player 
                         {
                             onShadow = false;
+                            shadowMove = false;
                             _agent.enabled = true;
                         }
                     }

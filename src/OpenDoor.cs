@@ -64,7 +64,8 @@ public class OpenDoor : MonoBehaviour {
             int subIndx = indx - baseline;
             Debug.Log(indx + "INDX - BASELINE: " + baseline +" x: " + subIndx);
             
-            // This level is saved with value 2; the following level is saved with 1.
+            // This level is saved with value 2; the following level with 1, unless it is already
+            // completed.
             GameObject.Find("SavedState").GetComponent<SaveState>().setPlayerPref("Level "+subIndx,2);
 
             indx++;
@@ -78,7 +79,7 @@ public class OpenDoor : MonoBehaviour {
         else
             {
                 subIndx++;
-                GameObject.Find("SavedState").GetComponent<SaveState>().setPlayerPref("Level " + subIndx, 1);
+                GameObject.Find("SavedState").GetComponent<SaveState>().setPlayerPref("Level " + subIndx, Mathf.Max(1, PlayerPrefs.GetInt("Level " + subIndx)));
             }
 
             scene = indx;

@@ -280,7 +280,12 @@ public class PlayerController : MonoBehaviour {
         else
         {
             transform.position = moveTarget;
-            currentState = state.REPATHING;
+            // The victory walk takes its next node without leaving VICTORY, and stays in it at
+            // the end.
+            if (currentState != state.VICTORY)
+                currentState = state.REPATHING;
+            else if (path.Count > 0)
+                NextPathTarget();
 
         }
     }
@@ -288,8 +293,8 @@ public class PlayerController : MonoBehaviour {
     private IEnumerator Jump(Vector3 target)
     {
 
-        // Step size comes from the deltaTime of the frame that started the jump and stays fixed
-        // for the whole jump.
+        // Step size comes from each frame's deltaTime, starting with the frame that started the
+        // jump.
         Vector3 diff = moveTarget - transform.position;
         Vector3 change = diff.normalized * Time.deltaTime * JumpSpeed;
 
@@ -314,6 +319,7 @@ public class PlayerController : MonoBehaviour {
 		while (Vector3.Distance (transform.position, transform.position + change) < Vector3.Distance (transform.position, new Vector3 (moveTarget.x, transform.position.y, moveTarget.z))) {
 			transform.position += change;
 			yield return null;
+			change = diff.normalized * Time.deltaTime * JumpSpeed;
 		}
         
         transform.position = moveTarget;

@@ -20,6 +20,7 @@ public class ShadowMirror : MonoBehaviour {
 	/// </summary>
 	public LayerMask ignoreLayers = (1 << 11) + (1 << 13);
 
+	private bool reflecting;
 	private Vector3 lastPosition;
 	public Vector3 LastPosition{get {return lastPosition;}}
 
@@ -102,7 +103,7 @@ public class ShadowMirror : MonoBehaviour {
         Vector3 Reflection = Vector3.Reflect(r_direction, hit.normal);
 		direction = Reflection;
 		Ray reflectRay = new Ray(hit.point, Reflection * shadowDistance); //max shadow ray cast distance
-		RaycastHit[] ReflectHit = Physics.RaycastAll(reflectRay, shadowDistance, layerMask);
+		RaycastHit[] ReflectHit = Physics.RaycastAll(reflectRay, shadowDistance, layerMask).OrderBy(h => h.distance).ToArray();
 
 		Debug.DrawRay(reflectRay.origin, Reflection * shadowDistance, Color.black);
 
@@ -110,17 +111,22 @@ public class ShadowMirror : MonoBehaviour {
 
 			Verts.Add(ReflectHit[0].point);
 		
-			if(ReflectHit[0].collider.gameObject.tag == "Mirror"){
+			// A mirror already reflecting in this chain ends it, so facing mirrors neither recurse
+			// nor link each other as children for ever.
+			bool inChain = ReflectHit[0].collider.gameObject.tag == "Mirror" && ReflectHit[0].collider.gameObject.GetComponent<ShadowMirror>().reflecting;
+			if(ReflectHit[0].collider.gameObject.tag == "Mirror" && !inChain){
+				reflecting = true;
 				ReflectHit[0].collider.gameObject.GetComponent<ShadowMirror>().addReflect(ReflectHit[0], Reflection, shadowDistance, layerMask);
+				reflecting = false;
 			}
 
 			if(ReflectHit[0].collider.gameObject.tag == "Shadow"){
 				ReflectHit[0].collider.gameObject.GetComponent<MeshCollider>().enabled = true;
 			}
 			
-			// Any hit object is stored, not only mirrors. castReflect uses its position as the
-			// sorting anchor.
-			child = ReflectHit[0].collider.gameObject; //first hit
+			// Any hit object is stored, not only mirrors, save a mirror already in the chain.
+			// castReflect uses its position as the sorting anchor.
+			child = inChain ? null : ReflectHit[0].collider.gameObject; //first hit
 		} 
 		if(ReflectHit.Length == 0){
 			Verts.Add(hit.point + Reflection * shadowDistance); //vert/tri/ray 2 if no hit

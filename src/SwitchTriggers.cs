@@ -17,7 +17,7 @@ public class SwitchTriggers : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other){
 		// Matches colliders whose parent object is named Player, not the player itself.
-		if (other.transform.parent.name == "Player") {
+		if (other.transform.parent != null && other.transform.parent.name == "Player") {
 			animObj.Play (AnimationName);
 		}
 	}

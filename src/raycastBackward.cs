@@ -36,13 +36,12 @@ public class raycastBackward : MonoBehaviour {
             Physics.Raycast(transform.position, fwdDown, out hit, maxDistance, LayerMask.GetMask("ShadowBox")))
         {
 
-            // Each call overwrites hit2 even on a miss, so only the last cast (fwdDown) sets the
-            // shadow length; if it misses, hit2.distance is 0 and the block collapses.
-            Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
+            // The first wall ray to hit decides hit2; it stays empty only if all five miss.
+            _ = Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
             
             var hitBoxLocation = hit.transform.position;
             var lightLocation = transform.position;
@@ -96,9 +95,9 @@ public class raycastBackward : MonoBehaviour {
 
                 
             }
-            // Depth equals the box-to-wall distance; width and height copy the box. E.g. box scale
-            // z 1, wall 4 away gives a 4-long block.
-            shadow.transform.localScale = new Vector3(hitBoxScale.x, hitBoxScale.y, hit2.distance);
+            // Depth runs from the box's edge to the wall; width and height copy the box. E.g. box
+            // scale z 1, wall 4 from its centre gives a 3.5-long block.
+            shadow.transform.localScale = new Vector3(hitBoxScale.x, hitBoxScale.y, Mathf.Max(0, hit2.distance - hitBoxScale.z / 2));
             // Half the block plus half the box puts the block's near face on the box's far face:
             // (4/2)+(1/2)=2.5.
             var zEdge = (shadow.transform.localScale.z / 2) + (hit.transform.localScale.z / 2);

@@ -34,12 +34,12 @@ public class raycastForward : MonoBehaviour {
         Physics.Raycast(transform.position, fwdUp, out hit, maxDistance, LayerMask.GetMask("ShadowBox")) || 
         Physics.Raycast(transform.position, fwdDown, out hit, maxDistance, LayerMask.GetMask("ShadowBox"))){
 
-            // Only the last cast decides hit2; a miss there leaves distance 0 and a flat block.
-            Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
+            // The first wall ray to hit decides hit2; it stays empty only if all five miss.
+            _ = Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
             
             var hitBoxLocation = hit.transform.position;
             var lightLocation = transform.position;
@@ -91,9 +91,9 @@ public class raycastForward : MonoBehaviour {
 
                 
             }
-            // Example: box z scale 2, wall 6 away gives scale z 6; zEdge = 3 + 1 = 4, so the
-            // centre sits 4 units toward negative x from the box.
-            shadow.transform.localScale = new Vector3(hitBoxScale.x, hitBoxScale.y, hit2.distance);
+            // Example: box z scale 2, wall 6 from its centre gives scale z 5 (edge to wall);
+            // zEdge = 2.5 + 1 = 3.5, so the centre sits 3.5 units toward negative x from the box.
+            shadow.transform.localScale = new Vector3(hitBoxScale.x, hitBoxScale.y, Mathf.Max(0, hit2.distance - hitBoxScale.z / 2));
             var zEdge = (shadow.transform.localScale.z / 2) + (hit.transform.localScale.z / 2);
             shadow.transform.position = new Vector3(hitBoxLocation.x - zEdge, hitBoxLocation.y, hitBoxLocation.z);
             shadow.transform.rotation = this.transform.rotation;

@@ -35,13 +35,12 @@ public class raycastLeft : MonoBehaviour {
             Physics.Raycast(transform.position, fwdUp, out hit, maxDistance, LayerMask.GetMask("ShadowBox")) || 
             Physics.Raycast(transform.position, fwdDown, out hit, maxDistance, LayerMask.GetMask("ShadowBox")))
         {
-            // Each cast overwrites hit2; the last (fwdDown) alone sets the length, and 0 on a
-            // miss.
-            Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
+            // The first wall ray to hit decides hit2; it stays empty only if all five miss.
+            _ = Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
             
             var hitBoxLocation = hit.transform.position;
             var lightLocation = transform.position;
@@ -89,9 +88,9 @@ public class raycastLeft : MonoBehaviour {
 
                 shadow.gameObject.AddComponent<ShadowKey>();
             }
-            // Length goes in x scale, and xEdge below offsets z. E.g. box x scale 1, wall 3 away:
-            // xEdge = 1.5 + 0.5 = 2, centre at box z - 2.
-            shadow.transform.localScale = new Vector3(hit2.distance, hitBoxScale.y, hitBoxScale.z);
+            // Length goes in x scale, and xEdge below offsets z. E.g. box x scale 1, wall 3 from
+            // its centre: length 2.5, xEdge = 1.25 + 0.5 = 1.75, centre at box z - 1.75.
+            shadow.transform.localScale = new Vector3(Mathf.Max(0, hit2.distance - hitBoxScale.x / 2), hitBoxScale.y, hitBoxScale.z);
             var xEdge = (shadow.transform.localScale.x / 2) + (hit.transform.localScale.x / 2);
             shadow.transform.position = new Vector3(hitBoxLocation.x, hitBoxLocation.y, hitBoxLocation.z - xEdge);
             shadow.transform.rotation = this.transform.rotation;

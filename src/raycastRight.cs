@@ -32,12 +32,12 @@ public class raycastRight : MonoBehaviour {
             Physics.Raycast(transform.position, fwdUp, out hit, maxDistance, LayerMask.GetMask("ShadowBox")) || 
             Physics.Raycast(transform.position, fwdDown, out hit, maxDistance, LayerMask.GetMask("ShadowBox")))
         {
-            // Only the final cast sets hit2; if fwdDown misses, length becomes 0.
-            Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
+            // The first wall ray to hit decides hit2; it stays empty only if all five miss.
+            _ = Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
             
             var hitBoxLocation = hit.transform.position;
             var lightLocation = transform.position;
@@ -84,9 +84,9 @@ public class raycastRight : MonoBehaviour {
 
                 shadow.gameObject.AddComponent<ShadowKey>();
             }
-            // Example: box x scale 1, wall 5 away gives x scale 5; xEdge = 2.5 + 0.5 = 3, centre
-            // at box z + 3.
-            shadow.transform.localScale = new Vector3(hit2.distance, hitBoxScale.y, hitBoxScale.z);
+            // Example: box x scale 1, wall 5 from its centre gives x scale 4.5; xEdge = 2.25 + 0.5
+            // = 2.75, centre at box z + 2.75.
+            shadow.transform.localScale = new Vector3(Mathf.Max(0, hit2.distance - hitBoxScale.x / 2), hitBoxScale.y, hitBoxScale.z);
             var xEdge = (shadow.transform.localScale.x / 2) + (hit.transform.localScale.x / 2);
             shadow.transform.position = new Vector3(hitBoxLocation.x, hitBoxLocation.y, hitBoxLocation.z + xEdge);
             shadow.transform.rotation = this.transform.rotation;

@@ -32,12 +32,12 @@ public class raycastUp : MonoBehaviour {
             Physics.Raycast(transform.position, fwdUp, out hit, maxDistance, LayerMask.GetMask("ShadowBox")) || 
             Physics.Raycast(transform.position, fwdDown, out hit, maxDistance, LayerMask.GetMask("ShadowBox")))
         {
-            // Last cast wins for hit2; a miss there leaves a zero-height block.
-            Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall"));
-            Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
+            // The first wall ray to hit decides hit2; it stays empty only if all five miss.
+            _ = Physics.Raycast(hit.transform.position, fwd, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdRight, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdLeft, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdUp, out hit2, maxDistance, LayerMask.GetMask("Wall")) ||
+                Physics.Raycast(hit.transform.position, fwdDown, out hit2, maxDistance, LayerMask.GetMask("Wall"));
             
             var hitBoxLocation = hit.transform.position;
             var lightLocation = transform.position;
@@ -83,9 +83,9 @@ public class raycastUp : MonoBehaviour {
 
                 shadow.gameObject.AddComponent<ShadowKey>();
             }
-            // Example: box y scale 1, wall 4 above gives y scale 4; offset 2 + 0.5 = 2.5 above the
-            // box centre.
-            shadow.transform.localScale = new Vector3(hitBoxScale.x, hit2.distance, hitBoxScale.z);
+            // Example: box y scale 1, wall 4 above its centre gives y scale 3.5; offset 1.75 + 0.5
+            // = 2.25 above the box centre.
+            shadow.transform.localScale = new Vector3(hitBoxScale.x, Mathf.Max(0, hit2.distance - hitBoxScale.y / 2), hitBoxScale.z);
             var zEdge = (shadow.transform.localScale.y / 2) + (hit.transform.localScale.y / 2);
             shadow.transform.position = new Vector3(hitBoxLocation.x, hitBoxLocation.y + zEdge, hitBoxLocation.z);
             shadow.transform.rotation = this.transform.rotation;

@@ -209,6 +209,9 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
             invokes.Add((owner, method, Time.time + time));
 
+        internal static void CancelInvoke(MonoBehaviour owner, string method) =>
+            invokes.RemoveAll(i => i.owner == owner && i.method == method);
+
         static void RunInvokes()
         {
             var due = invokes.FindAll(i => i.due <= Time.time + 1e-5f);

@@ -212,6 +212,7 @@ namespace UnityEngine
 
         /// <summary>Calls the method by name, private too, t seconds of game time later.</summary>
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 
         /// <summary>Runs the routine at once up to its first yield.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);

@@ -41,7 +41,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        public static int GetInt(string key) => Engine.prefs.TryGetValue(key, out int v) ? v : 0;
+        public static int GetInt(string key, int defaultValue = 0) => Engine.prefs.TryGetValue(key, out int v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Engine.prefs[key] = value;
     }
 }

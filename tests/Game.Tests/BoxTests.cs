@@ -160,5 +160,11 @@ public class BoxTests : LevelTest
         Engine.SetMouse(Input.mousePosition, false);
         Engine.Step();
         Near(new Vector3(1.5f, 0.5f, 7.5f), xzBox.transform.position);
+
+        moveZ.moveAlongZ = false;
+        moveZ.moveAlongX = true;
+        moveZ.maxXPosition = 3.5f;
+        Drag(0.1f, xzBox.transform.position, new Vector3(3.2f, 0, 8.3f));
+        Near(new Vector3(3, 0.5f, 7.5f), xzBox.transform.position);
     }
 }

@@ -34,6 +34,11 @@ public class DoorTests : LevelTest
         player.SetPlayerTargetByVector(new Vector3(1.5f, 0, 1.5f));
         Run(0.5f);
         Near(new Vector3(1.5f, 0.5f, 8.5f), player.transform.position);
+        Assert.Equal("VICTORY", Field<object>(player, "currentState").ToString());
+
+        PlayerPrefs.SetInt("Level 2", 2);
+        door.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.Equal(2, PlayerPrefs.GetInt("Level 2"));
 
         Run(2.5f);
         Assert.Equal("Level 1", SceneManager.GetActiveScene().name);

@@ -106,16 +106,16 @@ public class MenuTests : LevelTest
     {
         foreach (string scene in new[] { "Intro", "Title", "Level 1" }) Engine.AddScene(scene);
         SceneManager.LoadScene("Level 1");
-        PlayerPrefs.SetInt("music", 1);
-        PlayerPrefs.SetInt("sound", 1);
         AudioSource music = SavedState().GetComponent<AudioSource>();
-        SceneLoader loader = LoadController();
         MenuScript menu = Menu();
+        SceneLoader loader = LoadController();
         Sprite[] sprites = menu.spritesMenu;
         GameObject button = menu.gameObject;
         Engine.Step();
         Assert.True(music.isPlaying);
         Assert.Equal(sprites[2], menu.music2.GetComponent<Image>().sprite);
+        Assert.Equal(sprites[2], menu.sound2.GetComponent<Image>().sprite);
+        Assert.NotEqual(0, loader.boop.volume);
 
         menu.ActivatePauseMenu();
         Assert.Equal(0, Time.timeScale);

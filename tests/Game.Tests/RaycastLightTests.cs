@@ -23,14 +23,15 @@ public class RaycastLightTests : LevelTest
         upLamp.transform.position = new Vector3(8, 0.5f, 3);
         raycastUp up = upLamp.AddComponent<raycastUp>();
         Block("UpBox", new Vector3(8, 3, 3), Vector3.one, "ShadowBox");
-        Block("Ceiling", new Vector3(8, 8, 3), new Vector3(4, 1, 4), "Wall");
+        Block("Beam", new Vector3(8, 8, 3), new Vector3(0.6f, 1, 4), "Wall");
         new GameObject("Switch").AddComponent<LightSwitch>().lightsToControl = new[] { lamp, upLamp };
         Engine.Step();
         GameObject shadow = GameObject.FindGameObjectWithTag("Shadow"), upShadow = Field<GameObject>(up, "shadow");
-        Assert.NotNull(upShadow);
+        Near(new Vector3(1, 4, 1), upShadow.transform.localScale);
+        Near(new Vector3(8, 5.5f, 3), upShadow.transform.position);
         Assert.Equal(LayerMask.NameToLayer("Shadow"), shadow.layer);
-        Near(new Vector3(1, 1, 6.5f), shadow.transform.localScale);
-        Near(new Vector3(-3.75f, 0.5f, 3), shadow.transform.position);
+        Near(new Vector3(1, 1, 6), shadow.transform.localScale);
+        Near(new Vector3(-3.5f, 0.5f, 3), shadow.transform.position);
         Material material = shadow.GetComponent<Renderer>().material;
         Assert.Equal(0.8f, material.color.a);
         Assert.Equal(3000, material.renderQueue);
@@ -42,7 +43,7 @@ public class RaycastLightTests : LevelTest
 
         box.transform.position = new Vector3(0, 0.5f, 5);
         Engine.Step();
-        Near(new Vector3(-2.75f, 0.5f, 5), shadow.transform.position);
+        Near(new Vector3(-2.5f, 0.5f, 5), shadow.transform.position);
 
         GameObject.Find("Switch").SendMessage("TurnOnAndOffWithLightSwitch");
         Engine.Step();

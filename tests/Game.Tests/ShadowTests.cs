@@ -40,7 +40,7 @@ public class ShadowTests : LevelTest
     public void TheShadowReachesTheWallAndGoesAndComesBackWithTheLight()
     {
         BuildLight();
-        Block("Wall", new Vector3(0, 1, 8), new Vector3(6, 4, 1), "Default");
+        Block("Wall", new Vector3(0, 1, 8), new Vector3(6, 4, 1), "Wall");
         Engine.Step();
         GameObject shadow = GameObject.Find("Caster_Shadow");
         Vector3[] vertices = ShadowMesh("Caster_Shadow").vertices;
@@ -62,13 +62,20 @@ public class ShadowTests : LevelTest
         Assert.True(shadow.GetComponent<MeshCollider>().enabled);
     }
 
+    /// <summary>A thin mirror 4 high facing that way.</summary>
+    static GameObject Mirror(string name, Vector3 center, float width, Vector3 forward)
+    {
+        var mirror = Block(name, center, new Vector3(width, 4, 0.2f), "Default", "Mirror");
+        mirror.transform.forward = forward;
+        mirror.AddComponent<ShadowMirror>();
+        return mirror;
+    }
+
     [Fact]
     public void AMirrorWhereTheShadowLandsReflectsItAndIsClearedWithIt()
     {
         BuildLight();
-        var mirror = Block("Mirror", new Vector3(0, 1, 8), new Vector3(4, 4, 0.2f), "Default", "Mirror");
-        mirror.transform.forward = new Vector3(1, 0, 1);
-        mirror.AddComponent<ShadowMirror>();
+        GameObject mirror = Mirror("Mirror", new Vector3(0, 1, 8), 4, new Vector3(1, 0, 1));
         Block("SideWall", new Vector3(-6, 1, 8), new Vector3(1, 4, 10), "Default");
         Engine.Step();
         Vector3[] reflected = ShadowMesh("Mirror_Shadow").vertices;
@@ -80,6 +87,22 @@ public class ShadowTests : LevelTest
         Assert.Empty(ShadowMesh("Mirror_Shadow").vertices);
         Assert.False(GameObject.Find("Mirror_Shadow").GetComponent<MeshCollider>().enabled);
         Assert.Null(caster.GetComponent<LightCollider>().Mirror);
+    }
+
+    [Fact]
+    public void MirrorsFacingEachOtherEndTheReflectionWhereItComesBack()
+    {
+        BuildLight();
+        GameObject first = Mirror("Mirror", new Vector3(0, 1, 8), 4, new Vector3(1, 0, 1));
+        GameObject second = Mirror("Facing", new Vector3(-6, 1, 8), 6, Vector3.right);
+        Engine.Step();
+        Vector3[] reflected = ShadowMesh("Facing_Shadow").vertices;
+        Assert.Equal(8, reflected.Length);
+        Assert.Equal(4, reflected.Count(v => Mathf.Abs(v.x + v.z - 8) < 0.2f));
+        Assert.Equal(second, first.GetComponent<ShadowMirror>().child);
+
+        source.DeactivateLight();
+        Assert.Empty(ShadowMesh("Facing_Shadow").vertices);
     }
 
     [Fact]
