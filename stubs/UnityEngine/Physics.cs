@@ -2,6 +2,7 @@
 // the character controller, in their plainest working form.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -12,20 +13,37 @@ namespace UnityEngine
         {
             ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5
         };
-        static Dictionary<string, int> layers = new Dictionary<string, int>(builtIn);
+        /// <summary>The built-in names, then the named layers of the project's layer table (its
+        /// `layers:` list, indexed by layer), which the game's build puts beside the program.</summary>
+        static readonly Dictionary<string, int> named = Table();
+        static Dictionary<string, int> layers = new Dictionary<string, int>(named);
+
+        static Dictionary<string, int> Table()
+        {
+            var table = new Dictionary<string, int>(builtIn);
+            string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset"));
+            int layer = 0;
+            foreach (string line in lines.SkipWhile(l => l.Trim() != "layers:").Skip(1).TakeWhile(l => l.TrimStart().StartsWith("-")))
+            {
+                string name = line.Trim().Substring(1).Trim();
+                if (name.Length > 0) table[name] = layer;
+                layer++;
+            }
+            return table;
+        }
 
         public int value { get; set; }
 
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int mask) => new LayerMask { value = mask };
 
-        internal static void ResetLayers() => layers = new Dictionary<string, int>(builtIn);
+        internal static void ResetLayers() => layers = new Dictionary<string, int>(named);
 
-        /// <summary>A name not built in gets the next free layer from 8 the first time, and keeps it.</summary>
+        /// <summary>Any other name gets the lowest free layer from 8 the first time, and keeps it.</summary>
         public static int NameToLayer(string layerName)
         {
             if (!layers.TryGetValue(layerName, out int layer))
-                layers[layerName] = layer = Math.Max(7, layers.Values.Max()) + 1;
+                layers[layerName] = layer = Enumerable.Range(8, 24).First(free => !layers.ContainsValue(free));
             return layer;
         }
 

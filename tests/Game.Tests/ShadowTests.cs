@@ -106,6 +106,28 @@ public class ShadowTests : LevelTest
     }
 
     [Fact]
+    public void AMovedMirrorTakesTheReflectionToItsNewPlace()
+    {
+        BuildLight();
+        GameObject first = Mirror("Mirror", new Vector3(0, 1, 8), 4, new Vector3(-1, 0, 1));
+        GameObject second = Mirror("Second", new Vector3(6, 1, 8), 4, new Vector3(-1, 0, 1));
+        Block("BackWall", new Vector3(6, 1, 14.5f), new Vector3(12, 4, 1), "Default");
+        Engine.Step();
+        second.transform.position = new Vector3(6.5f, 1, 8);
+        Engine.Step();
+        Vector3[] reflected = ShadowMesh("Mirror_Shadow").vertices;
+        Assert.Equal(8, reflected.Length);
+        Assert.Equal(4, reflected.Count(v => Mathf.Abs(v.x - v.z + 1.64f) < 0.01f));
+        Assert.Equal(second, first.GetComponent<ShadowMirror>().child);
+
+        source.DeactivateLight();
+        Assert.Empty(ShadowMesh("Second_Shadow").vertices);
+        source.ActivateLight();
+        Assert.Equal(8, ShadowMesh("Mirror_Shadow").vertices.Length);
+        Assert.Equal(8, ShadowMesh("Second_Shadow").vertices.Length);
+    }
+
+    [Fact]
     public void EveryColliderInTheCastIsRebuiltWhenTheLightMovesOrComesBackOn()
     {
         source = Source(new Vector3(2, 1.5f, -1), new Vector3(6, 2, 1));
