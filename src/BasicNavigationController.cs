@@ -268,8 +268,8 @@ public class BasicNavigationController : MonoBehaviour
     {
         // check if on the floor
         RaycastHit hitInfo;
-        Ray f = new Ray(transform.position, Vector3.down);
-		if (Physics.Raycast(f, out hitInfo, 2.0f, floorMask.value))
+        Ray floorRay = new Ray(transform.position, Vector3.down);
+		if (Physics.Raycast(floorRay, out hitInfo, 2.0f, floorMask.value))
 		{
 			// While the same floor object stays underneath, its movement since the last frame is
 			// passed on to the player.
@@ -329,10 +329,10 @@ public class BasicNavigationController : MonoBehaviour
 
         // check if on a shadow
         RaycastHit hitInfo3;
-        Ray ray3 = new Ray(transform.position, Vector3.down);
+        Ray shadowRay = new Ray(transform.position, Vector3.down);
 
         // Only a 1 unit ray, so the player must stand close on a shadow or box to count as on it.
-        if (Physics.Raycast(ray3, out hitInfo3, 1.0f, shadowMask.value)) {
+        if (Physics.Raycast(shadowRay, out hitInfo3, 1.0f, shadowMask.value)) {
 
             if (hitInfo3.collider.tag == "Box")
             {

@@ -271,10 +271,10 @@ public class DirectionalSource : MonoBehaviour
         /* run QuickHull onto the mesh */
         if (edgeVertices.Count > 0)
         {
-            Vector3[] test = SortEdgesRadially(origin, castDirection.normalized, edgeVertices).ToArray();
+            Vector3[] sortedVertices = SortEdgesRadially(origin, castDirection.normalized, edgeVertices).ToArray();
             // Triangles are built from the count before sorting; sorting keeps the count and
             // pairs.
-            lc.UpdateMesh(test, GenerateTriangles(edgeVertices.Count));
+            lc.UpdateMesh(sortedVertices, GenerateTriangles(edgeVertices.Count));
             lc.UpdatePositionAndSource(this);
         }
         else

@@ -51,10 +51,10 @@ public class MoveBoxXAndZ : MonoBehaviour
             {
                 // This is the horizontal drag direction as a unit vector, and it is zero if the
                 // hit has not moved.
-                Vector3 blah = hit.point - previousHit;
-                blah = new Vector3(blah.x, 0, blah.z);
-                blah = blah.normalized;
-                target = transform.position + blah;
+                Vector3 dragDirection = hit.point - previousHit;
+                dragDirection = new Vector3(dragDirection.x, 0, dragDirection.z);
+                dragDirection = dragDirection.normalized;
+                target = transform.position + dragDirection;
                 bool directionChanged = false;
                 if (moveAlongX)
                 {
@@ -84,7 +84,7 @@ public class MoveBoxXAndZ : MonoBehaviour
                 if (onPivot)
                 {
                     // The stronger drag axis wins, and a tie, including no movement, picks X.
-                    if (Mathf.Abs(blah.x) >= Mathf.Abs(blah.z))
+                    if (Mathf.Abs(dragDirection.x) >= Mathf.Abs(dragDirection.z))
                     {
                         moveAlongZ = false;
                         moveAlongX = true;
@@ -92,7 +92,7 @@ public class MoveBoxXAndZ : MonoBehaviour
                         transform.position = new Vector3(Mathf.Round(curPosition.x), transform.position.y, transform.position.z);
                     }
 
-                    if (Mathf.Abs(blah.z) > Mathf.Abs(blah.x))
+                    if (Mathf.Abs(dragDirection.z) > Mathf.Abs(dragDirection.x))
                     {
                         moveAlongX = false;
                         moveAlongZ = true;
@@ -140,7 +140,7 @@ public class MoveBoxXAndZ : MonoBehaviour
             if (dragging && moveAlongZ) {
                 // C# % keeps the sign, hence the Abs. Z 1.3 gives 0.8, so 1 + 0.5 = 1.5; Z 1.7
                 // gives 0.2, so 2 - 0.5 = 1.5.
-                float blah = Mathf.Abs((curPosition.z + 0.5f) % 1);
+                float cellFraction = Mathf.Abs((curPosition.z + 0.5f) % 1);
                 if (curPosition.z > maxZPosition || curPosition.z < minZPosition)
                 {
                     transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
@@ -149,11 +149,11 @@ public class MoveBoxXAndZ : MonoBehaviour
                 // no branch and leaves Z unsnapped.
                 if (curPosition.z > 0 && curPosition.z < maxZPosition)
                 {
-                    if (blah < 0.5f)
+                    if (cellFraction < 0.5f)
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Ceil(curPosition.z) - 0.5f);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Round(curPosition.z) + 0.5f);
                     }
@@ -165,11 +165,11 @@ public class MoveBoxXAndZ : MonoBehaviour
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, -0.5f);
                     }
-                    else if (blah < 0.5f)
+                    else if (cellFraction < 0.5f)
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Floor(curPosition.z) + 0.5f);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         transform.position = new Vector3(transform.position.x, transform.position.y, Mathf.Round(curPosition.z) - 0.5f);
                     }

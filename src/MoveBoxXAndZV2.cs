@@ -77,10 +77,10 @@ public class MoveBoxXAndZV2 : MonoBehaviour
             // hit. A hit exactly at the world origin is treated the same way.
             if (previousHit != Vector3.zero)
             {
-                Vector3 blah = hit.point - previousHit;
-                blah = new Vector3(blah.x, 0, blah.z);
-                blah = blah.normalized;
-                target = transform.position + blah;
+                Vector3 dragDirection = hit.point - previousHit;
+                dragDirection = new Vector3(dragDirection.x, 0, dragDirection.z);
+                dragDirection = dragDirection.normalized;
+                target = transform.position + dragDirection;
                 bool directionChanged = false;
                 if (moveAlongX && !moveAlongZ && !onPivot)
                 {
@@ -119,7 +119,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                 {
                     // Both tests use >=, so on a tie the second one wins and Z is chosen. That
                     // covers (0.71, 0, 0.71) and also no movement at all.
-                    if (Mathf.Abs(blah.x) >= Mathf.Abs(blah.z))
+                    if (Mathf.Abs(dragDirection.x) >= Mathf.Abs(dragDirection.z))
                     {
                         moveAlongZ = false;
                         moveAlongX = true;
@@ -128,7 +128,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                         target = new Vector3(curPosition.x, transform.position.y, transform.position.z);
                     }
 
-                    if (Mathf.Abs(blah.z) >= Mathf.Abs(blah.x))
+                    if (Mathf.Abs(dragDirection.z) >= Mathf.Abs(dragDirection.x))
                     {
                         moveAlongX = false;
                         moveAlongZ = true;
@@ -213,7 +213,7 @@ public class MoveBoxXAndZV2 : MonoBehaviour
         {
             if (moveAlongZ && !moveAlongX)
             {
-                float blah = Mathf.Abs((transform.position.z + 0.5f) % 1);
+                float cellFraction = Mathf.Abs((transform.position.z + 0.5f) % 1);
                 // Outside the limits the current position becomes the target. A position exactly
                 // on a limit matches no branch, so the old target is kept.
                 if (transform.position.z > maxZPosition || transform.position.z < minZPosition)
@@ -224,11 +224,11 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                 {
                     // Z 1.3 gives 0.8 and snaps to 1.5, and Z 1.7 gives 0.2, which also snaps to
                     // 1.5.
-                    if (blah < 0.5f)
+                    if (cellFraction < 0.5f)
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Ceil(transform.position.z) - 0.5f);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Round(transform.position.z) + 0.5f);
                     }
@@ -240,11 +240,11 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, -0.5f);
                     }
-                    else if (blah < 0.5f)
+                    else if (cellFraction < 0.5f)
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Floor(transform.position.z) + 0.5f);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         snapPosition = new Vector3(transform.position.x, transform.position.y, Mathf.Round(transform.position.z) - 0.5f);
                     }
@@ -253,18 +253,18 @@ public class MoveBoxXAndZV2 : MonoBehaviour
 
             } else if (moveAlongX && !moveAlongZ)
             {
-                float blah = Mathf.Abs((transform.position.x + 0.5f) % 1);
+                float cellFraction = Mathf.Abs((transform.position.x + 0.5f) % 1);
                 if (transform.position.x > maxXPosition || transform.position.x < minXPosition)
                 {
                     snapPosition = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                 }
                 else if (transform.position.x > 0 && transform.position.x < maxXPosition)
                 {
-                    if (blah < 0.5f)
+                    if (cellFraction < 0.5f)
                     {
                         snapPosition = new Vector3(Mathf.Ceil(transform.position.x) - 0.5f, transform.position.y, transform.position.z);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         snapPosition = new Vector3(Mathf.Round(transform.position.x) + 0.5f, transform.position.y, transform.position.z);
                     }
@@ -275,11 +275,11 @@ public class MoveBoxXAndZV2 : MonoBehaviour
                     {
                         snapPosition = new Vector3(-0.5f, transform.position.y, transform.position.z);
                     }
-                    else if (blah < 0.5f)
+                    else if (cellFraction < 0.5f)
                     {
                         snapPosition = new Vector3(Mathf.Floor(transform.position.x) + 0.5f, transform.position.y, transform.position.z);
                     }
-                    else if (blah >= 0.5f)
+                    else if (cellFraction >= 0.5f)
                     {
                         snapPosition = new Vector3(Mathf.Round(transform.position.x) - 0.5f, transform.position.y, transform.position.z);
                     }

@@ -106,18 +106,18 @@ public class MoveBoxY : MonoBehaviour
         {
             // Y 2.3 gives 0.8 and snaps to 2.5, while Y -1.7 gives 0.2 and snaps to -1.5. On a
             // limit exactly, nothing matches and the old target stays.
-            float blah = Mathf.Abs((transform.position.y + 0.5f) % 1);
+            float cellFraction = Mathf.Abs((transform.position.y + 0.5f) % 1);
             if (transform.position.y > maxYPosition || transform.position.y < minYPosition)
             {
                 snapPosition = new Vector3(transform.position.x, transform.position.y, transform.position.z);
             }
             else if (transform.position.y > 0 && transform.position.y < maxYPosition)
             {
-                if (blah < 0.5f)
+                if (cellFraction < 0.5f)
                 {
                     snapPosition = new Vector3(transform.position.x, Mathf.Ceil(transform.position.y) - 0.5f, transform.position.z);
                 }
-                else if (blah >= 0.5f)
+                else if (cellFraction >= 0.5f)
                 {
                     snapPosition = new Vector3(transform.position.x, Mathf.Round(transform.position.y) + 0.5f, transform.position.z);
                 }
@@ -129,11 +129,11 @@ public class MoveBoxY : MonoBehaviour
                 {
                     snapPosition = new Vector3(transform.position.x, -0.5f, transform.position.z);
                 }
-                else if (blah < 0.5f)
+                else if (cellFraction < 0.5f)
                 {
                     snapPosition = new Vector3(transform.position.x, Mathf.Floor(transform.position.y) + 0.5f, transform.position.z);
                 }
-                else if (blah >= 0.5f)
+                else if (cellFraction >= 0.5f)
                 {
                     snapPosition = new Vector3(transform.position.x, Mathf.Round(transform.position.y) - 0.5f, transform.position.z);
                 }

@@ -153,8 +153,8 @@ public class NavigationController : MonoBehaviour
         // Targets stand 0.5 above the ground, matching the player's centre height.
         moveTarget = new Vector3(moveTarget.x, hit.point.y + 0.5f, moveTarget.z);
         // Only x and z of the wall offset are applied; height stays from the ground probe.
-        Vector3 toDo = ClipWallPrevent(moveTarget);
-        moveTarget = new Vector3(moveTarget.x + toDo.x, moveTarget.y, moveTarget.z + toDo.z);
+        Vector3 wallOffset = ClipWallPrevent(moveTarget);
+        moveTarget = new Vector3(moveTarget.x + wallOffset.x, moveTarget.y, moveTarget.z + wallOffset.z);
         if (currentState != state.JUMPING)
             currentState = state.MOVING;
     }

@@ -99,14 +99,14 @@ public class OpenDoor : MonoBehaviour {
 
     void NextLevel()
     {
-        int bi = SceneManager.GetActiveScene().buildIndex;
-        bi += 1;
+        int buildIndex = SceneManager.GetActiveScene().buildIndex;
+        buildIndex += 1;
         // Build index 6 wraps to 0.
-        if(bi == 6)
+        if(buildIndex == 6)
         {
-            bi = 0;
+            buildIndex = 0;
         }
-        SceneManager.LoadScene(bi);
+        SceneManager.LoadScene(buildIndex);
     }
 	// Update is called once per frame	
 
