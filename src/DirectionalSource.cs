@@ -464,9 +464,9 @@ public class DirectionalSource : MonoBehaviour
         Debug.DrawLine(lightBounds.center, lightBounds.center + diff, Color.cyan);
 
         // Each Norm is -1, 0 or +1, the sign of the projected offset on that axis.
-        float NormX = diff.x == 0 ? 0 : diff.x / (float)System.Math.Abs(diff.x);
-        float NormY = diff.y == 0 ? 0 : diff.y / (float)System.Math.Abs(diff.y);
-        float NormZ = diff.z == 0 ? 0 : diff.z / (float)System.Math.Abs(diff.z);
+        float NormX = diff.x == 0 ? 0 : diff.x / System.Math.Abs(diff.x);
+        float NormY = diff.y == 0 ? 0 : diff.y / System.Math.Abs(diff.y);
+        float NormZ = diff.z == 0 ? 0 : diff.z / System.Math.Abs(diff.z);
 
         // Axes where centers coincide get sign 1, so a face is still chosen.
         if (sourceBounds.center.x == lightBounds.center.x)

@@ -58,11 +58,11 @@ public class Grid : MonoBehaviour {
                         // 2-unit ray from one unit higher hits that same point, so nothing fills
                         // the cell. The 1-unit rays coming in from the +z and +x sides must also
                         // find no mask collider.
-                        grid[checkX, checkY, checkZ].walkable = (Physics.Raycast(pos, Vector3.down, out hit, 1, (int)walkableMask)
-                                                                && Physics.Raycast(pos + Vector3.up, Vector3.down, out hit2, 2, (int)walkableMask)
+                        grid[checkX, checkY, checkZ].walkable = (Physics.Raycast(pos, Vector3.down, out hit, 1, walkableMask)
+                                                                && Physics.Raycast(pos + Vector3.up, Vector3.down, out hit2, 2, walkableMask)
                                                                 && hit.point == hit2.point
-                                                                && !Physics.Raycast(pos + Vector3.forward, Vector3.back, out hit, 1, (int)walkableMask)
-                                                                && !Physics.Raycast(pos + Vector3.right, Vector3.left, out hit2, 1, (int)walkableMask));
+                                                                && !Physics.Raycast(pos + Vector3.forward, Vector3.back, out hit, 1, walkableMask)
+                                                                && !Physics.Raycast(pos + Vector3.right, Vector3.left, out hit2, 1, walkableMask));
                     }
                 }
             }
@@ -78,10 +78,10 @@ public class Grid : MonoBehaviour {
                 for (int z = 0; z < gridSizeZ; ++z) {
                     Vector3 worldPoint = bottomLeft + Vector3.right * (x * nodeDiameter) + Vector3.up * (y * 1f) + Vector3.forward * (z * nodeDiameter);
                     bool walk = false;
-                    if (Physics.Raycast(worldPoint, Vector3.down, out hit, 1, (int)walkableMask)
-                        && Physics.Raycast(worldPoint + Vector3.up, Vector3.down, out hit2, 2, (int)walkableMask)
-                        && !Physics.Raycast(worldPoint + Vector3.forward, Vector3.back, 1, (int)walkableMask)
-                        && !Physics.Raycast(worldPoint + Vector3.right, Vector3.left, 1, (int)walkableMask)) {
+                    if (Physics.Raycast(worldPoint, Vector3.down, out hit, 1, walkableMask)
+                        && Physics.Raycast(worldPoint + Vector3.up, Vector3.down, out hit2, 2, walkableMask)
+                        && !Physics.Raycast(worldPoint + Vector3.forward, Vector3.back, 1, walkableMask)
+                        && !Physics.Raycast(worldPoint + Vector3.right, Vector3.left, 1, walkableMask)) {
                         // The longer ray from above stops early on anything occupying the cell, so
                         // matching hit points mean the cell is empty above the floor.
                         walk = hit.point == hit2.point;
