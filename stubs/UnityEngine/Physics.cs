@@ -9,18 +9,14 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        static readonly Dictionary<string, int> builtIn = new Dictionary<string, int>
-        {
-            ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5
-        };
-        /// <summary>The built-in names, then the named layers of the project's layer table (its
-        /// `layers:` list, indexed by layer), which the game's build puts beside the program.</summary>
+        /// <summary>The named layers of the project's layer table (its `layers:` list, indexed by
+        /// layer, the built-in names included), which the game's build puts beside the program.</summary>
         static readonly Dictionary<string, int> named = Table();
         static Dictionary<string, int> layers = new Dictionary<string, int>(named);
 
         static Dictionary<string, int> Table()
         {
-            var table = new Dictionary<string, int>(builtIn);
+            var table = new Dictionary<string, int>();
             string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset"));
             int layer = 0;
             foreach (string line in lines.SkipWhile(l => l.Trim() != "layers:").Skip(1).TakeWhile(l => l.TrimStart().StartsWith("-")))
